@@ -1,0 +1,80 @@
+using UnityEngine;
+
+/// <summary>
+/// Loads an arrow model and an optional skin texture. It calls back once the model, and the skin if
+/// one is set, are in.
+/// </summary>
+public class AssetLoaderArrow : AssetLoaderEquip {
+	public delegate void delegateEquipObject(TableHeader.TableHeader_ArrowResource table, GameObject obj);
+
+	private const int DEFAULT_RES_ID = 1;	// 슬롯과는 다름. 
+
+	TableHeader.TableHeader_ArrowResource m_data;
+	delegateEquipObject m_callback;
+
+	GameObject m_loaded;
+
+	// 로딩 함수.
+	public void GetData(TableHeader.TableHeader_ArrowResource data, delegateEquipObject callback, int save_type = 0) {
+		m_data = data;
+		m_callback = callback;
+		Load(ResourceManager.ObjType.Arrow, data.ResourceName, data.SkinName, save_type);
+	}
+
+	public void GetDataNoDefault(TableHeader.TableHeader_ArrowResource data, delegateEquipObject callback, int save_type = 0) {
+		m_data = data;
+		m_callback = callback;
+		LoadNoDefault(data.ResourceName, data.SkinName, save_type);
+	}
+	
+	public void GetAlternativeData(TableHeader.TableHeader_ArrowResource data, delegateEquipObject callback, int save_type = 0) {
+		// Hands back the alternative default object before returning. Nothing is reserved, so
+		// Clear has no request to cancel for it.
+		GameObject objTemp = MonoSingleton<ResourceManager>.Instance.GetDefaultObject(ResourceManager.ObjType.ArrowAlternative, save_type);
+		if (callback != null) {
+			callback(data, objTemp);
+		}
+	}
+
+	public override void Clear() {
+		m_callback = null;
+		m_data = null;
+
+		if (m_loaded != null) {
+			GameObject.Destroy(m_loaded);
+			m_loaded = null;
+		}
+		base.Clear();
+	}
+
+	// 모델링 로딩 완료. 
+	protected override void OnResCallback(bool is_default, GameObject obj) {
+		// A default model is reported with the DEFAULT_RES_ID table row, because it no longer
+		// matches the requested data.
+		if (is_default) {
+			TableHeader.TableHeader_ArrowResource data = TableManager.GetData<TableHeader.TableHeader_ArrowResource>(TableManager.TableType.ArrowResource, DEFAULT_RES_ID);
+			m_callback(data, obj);
+		}
+		else {
+			// 스킨이 있을 경우. 
+			GetMaterials(obj);
+			if (CommonDefines.IsEmptyString(m_skinFileName)) {
+				m_callback(m_data, obj);
+			}
+			else {
+				// With a skin, the model is held until the texture arrives. The callback then
+				// comes from OnResTexCallback.
+				m_loaded = obj;
+			}
+		}
+	}
+
+	protected override void OnResTexCallback(bool is_default, Texture2D tex) {
+		base.OnResTexCallback(is_default, tex);
+		
+		// 화살이 기본값일 경우는 여기서 처리하지 않는다.
+		if (!is_default) {
+			m_callback(m_data, m_loaded);
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public class ItemManager : Singleton<ItemManager>
+{
+	public ItemManager()
+		: base()
+	{
+	}
+}

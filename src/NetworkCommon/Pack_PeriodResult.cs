@@ -1,0 +1,12 @@
+namespace NetworkCommon
+{
+    /// <summary>
+    /// Result for the requested table row.
+    /// </summary>
+    public class Pack_PeriodResult : Packable
+    {
+        public ErrCode errCode;
+
+        public int requestTableID;
+    }
+}
