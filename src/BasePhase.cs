@@ -64,7 +64,7 @@ public abstract class BasePhase : MonoBehaviourObject, IMessageListener
     [ProtocolMethod(RmiID.gsPurchaseItemResult, eMethodSequence.Second)]
     protected void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
-        if (packet.errCode == CommonDefines.ERROR_CODE.NONE)
+        if (packet.errCode == ErrCode.Success)
         {
             if (InAppManager.Instance.IsBuySoundDisable == false)
             {

@@ -50,6 +50,7 @@ public class CommonDefines {
 		/// 채팅금지
 		/// </summary>
 		Blocked,		
+		Type0 = Normal,
 	}
 	
 	/// <summary>
@@ -118,6 +119,7 @@ public class CommonDefines {
 		Offline      ,
 		Tutorial     ,
 		Saga,
+		idle = None,
 	}
 	
 	/// <summary>
@@ -412,6 +414,7 @@ public class CommonDefines {
 		Level2,
 		Level3,
 		Level4,
+		CANCEL = None,
 	}
 	
 	public enum ScoreGrade {
@@ -419,6 +422,9 @@ public class CommonDefines {
 		Bronze,
 		Silver,
 		Gold,
+		ETC,
+		F = ETC,
+		Looser = ETC,
 	}
 	
 	public enum RewardType {
@@ -449,6 +455,7 @@ public class CommonDefines {
 		OnRoundEnd,
 		OnRoundStart = 9,
 		OnPull,
+		Relay = (int)NetworkCommon.C2GSProtocol.RelayRequest,
 	} 
 	
 	
@@ -481,7 +488,7 @@ public class CommonDefines {
 	public enum TutorialType { None = 0, Normal, MultiTouch }
 	
 	[Serializable]
-	public enum MessageType { OK = 0, OKCANCEL }
+	public enum MessageType { OK = 0, OKCANCEL, Quit }
 	
 	public delegate void VoidDelegate();
 	public delegate void Int1Delegate(int arg);

@@ -562,7 +562,7 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
             case GameState.WaitForShot:
                 {
                     VolatileMonoSingleton<InGameUI>.Instance_noneCreate.ReadyToShot();
-                    if (m_activatedData.tuto_type == CommonDefines.TutoType.None)
+                    if (m_activatedData.tuto_type == CommonDefines.TutorialType.None)
                     {
                         if (m_activatedData.rule_type == CommonDefines.PlayRules.Stage
                                || m_activatedData.rule_type == CommonDefines.PlayRules.Saga)

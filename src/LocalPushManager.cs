@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameTable.TableManager;
-using GameDB;
 using TableHeader;
 
 public class LocalPushManager : MonoBehaviour {

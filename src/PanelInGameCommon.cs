@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using NetworkCommon;
 using TableHeader;
-using TableEnum;
 
 /// <summary>
 /// PanelInGame, PanelInGamePVE, PanelInGamePVP

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PlayRule;
 using TableHeader;
 using I2.Loc;
-using Defines;
 
 /// <summary>
 /// In-game panel for single-player challenge stages under the Stage or Saga rule. It draws the

@@ -2,11 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using NetworkCommon;
-using PlayMaker;
 using TableHeader;
-using CommonDefines;
-using GameContents;
-using PublicSubItemNamespace;
+using static CommonDefines;
 using I2.Loc;
 
 /// <summary>

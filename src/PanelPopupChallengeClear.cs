@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TableHeader;
-using CommonDefines;
+using static CommonDefines;
 
 /// <summary>
 /// Popup showing the local player's clear time in the latest challenge period.

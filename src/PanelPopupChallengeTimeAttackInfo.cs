@@ -1,9 +1,7 @@
 using UnityEngine;
 using NetworkCommon;
-using PlayMaker;
 using TableHeader;
-using CommonDefines;
-using PublicSubItemNamespace;
+using static CommonDefines;
 using I2.Loc;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using I2.Loc;
 using TableHeader;
-using P31RestKit;
 
 /// <summary>
 /// Stage detail popup showing missions and earned medals. Start spends one stamina, or opens the

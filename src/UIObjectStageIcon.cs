@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEndGame;
 
 /// <summary>
 /// A stage number badge. Only the label is set; the transform argument is not read.

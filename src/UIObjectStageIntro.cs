@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using I2.Loc;
-using UnityEndGame;
 
 /// <summary>
 /// The stage intro panel. It shows the mission text, up to five target icons with scores, and the
