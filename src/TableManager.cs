@@ -18,6 +18,8 @@ public class TableManager : Singleton<TableManager>
 		TargetShapeData,
 		TargetEffectData,
 		TargetScoreAreaGroup,
+		// Derived tables come before their base: composing the base fills the derived rows.
+		ItemDetail_Package,
 		ItemBase,
 		BowResource,
 		ArrowResource,
@@ -25,7 +27,6 @@ public class TableManager : Singleton<TableManager>
 		ArmResource,
 		UserLevel,
 		AccountCreateReward,
-		ItemDetail_Package,
 		ItemEffect,
 		ItemEffectDesc,
 		Store,
@@ -577,7 +578,7 @@ public class TableManager : Singleton<TableManager>
 	/// With a positive item_id the icon comes from the item's ItemBase row. Otherwise it comes from
 	/// type alone.
 	/// </summary>
-	public static string GetItemSprIcon(TableHeader.Enum_ItemType type, int item_id, bool is_big)
+	public static string GetItemSprIcon(TableHeader.Enum_ItemType type, int item_id, bool is_big = true)
 	{
 		if (item_id > 0)
 		{

@@ -31,9 +31,9 @@ public class UIObjectProfileRecord : UIObjectProfileBase
             int win = 0;
             int lost = 0;
             // The record is taken from the history whose Type matches the selected stage's
-            // RuleType; with no match both counts stay 0.
+            // HistoryType; with no match both counts stay 0.
             Singleton<TableHeader.TableDataManager>.Instance.Key2Item<TableHeader.TableHeader_PvPStageInfo>(Singleton<GlobalData>.Instance.selected_pvp_id, out stageinfo);
-            PlayHistory history = data.Histories.Find(p => p.Type == stageinfo.RuleType);
+            PlayHistory history = data.Histories.Find(p => p.Type == stageinfo.HistoryType);
             if (history != null)
             {
                 win = history.SecondCount;

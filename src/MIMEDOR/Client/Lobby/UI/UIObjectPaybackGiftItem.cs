@@ -40,7 +40,7 @@ namespace MIMEDOR.Client.Lobby.UI
 			{
 				this.objPaybackRoot.SetActive(data.paybackCount > 0);
 			}
-			TableHeader.TableHeader_ItemBase data2 = TableManager.GetData<TableHeader.TableHeader_ItemBase>(TableManager.TableType.ItemBase, data.itemID, 0, 0, 0);
+			TableHeader.TableHeader_ItemBase data2 = TableManager.GetData<TableHeader.TableHeader_ItemBase>(TableManager.TableType.ItemBase, data.itemID);
 			// With no item table row, the icon, name and count keep whatever they held before, so
 			// call Clear first when reusing this item.
 			if (data2 != null)

@@ -204,7 +204,7 @@ namespace MIMEDOR.Client.Lobby.UI
 			}
 			if (this.labelHeart != null)
 			{
-				TableHeader.TableHeader_CommonConfig data2 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "ChallengeSaga_Stamina_Max", 0, 0, 0);
+				TableHeader.TableHeader_CommonConfig data2 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "ChallengeSaga_Stamina_Max");
 				JSONSaga sagaDataInLocal = Singleton<GlobalData>.Instance.GetSagaDataInLocal();
 				if (sagaDataInLocal != null)
 				{
@@ -237,7 +237,7 @@ namespace MIMEDOR.Client.Lobby.UI
 			}
 			if (this.labelTicket != null)
 			{
-				TableHeader.TableHeader_CommonConfig data3 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "Stamina_Max", 0, 0, 0);
+				TableHeader.TableHeader_CommonConfig data3 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "Stamina_Max");
 				// Above the maximum only the amount is shown (12), otherwise amount over maximum
 				// (3/5).
 				if (data.playerData.Stamina > int.Parse(data3.Value1))
@@ -259,8 +259,8 @@ namespace MIMEDOR.Client.Lobby.UI
 			}
 			if (this.labelExp != null)
 			{
-				TableHeader.TableHeader_UserLevel data4 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, data.playerData.Level, 0, 0, 0);
-				TableHeader.TableHeader_UserLevel data5 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, data.playerData.Level + 1, 0, 0, 0);
+				TableHeader.TableHeader_UserLevel data4 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, data.playerData.Level);
+				TableHeader.TableHeader_UserLevel data5 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, data.playerData.Level + 1);
 				float num = 0f;
 				if (data4 != null && data5 != null)
 				{

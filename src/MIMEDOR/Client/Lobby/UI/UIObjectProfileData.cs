@@ -63,8 +63,8 @@ namespace MIMEDOR.Client.Lobby.UI
 				this.labelSessionID.text = Convert.ToString(player.SessionID);
 			}
 			this.labelLv.text = string.Format("{0}", player.Level);
-			TableHeader.TableHeader_UserLevel data = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, player.Level, 0, 0, 0);
-			TableHeader.TableHeader_UserLevel data2 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, player.Level + 1, 0, 0, 0);
+			TableHeader.TableHeader_UserLevel data = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, player.Level);
+			TableHeader.TableHeader_UserLevel data2 = TableManager.GetData<TableHeader.TableHeader_UserLevel>(TableManager.TableType.UserLevel, player.Level + 1);
 			float num = 0f;
 			if (data != null && data2 != null)
 			{
@@ -104,7 +104,7 @@ namespace MIMEDOR.Client.Lobby.UI
 				this.labelWeeklyWinningChips.text = string.Format("{0:#,0}", myItem.Chip);
 				// The league icon comes from the sub-league row; with no row the default icon is
 				// shown.
-				TableHeader.TableHeader_DetailInfoAndReward data = TableManager.GetData<TableHeader.TableHeader_DetailInfoAndReward>(TableManager.TableType.DetailInfoAndReward, myItem.SubLeagueID, 0, 0, 0);
+				TableHeader.TableHeader_DetailInfoAndReward data = TableManager.GetData<TableHeader.TableHeader_DetailInfoAndReward>(TableManager.TableType.DetailInfoAndReward, myItem.SubLeagueID);
 				if (data != null)
 				{
 					this.sprLeagueRankIcon.gameObject.SetActive(true);

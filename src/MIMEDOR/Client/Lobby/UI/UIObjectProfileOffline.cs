@@ -48,7 +48,7 @@ namespace MIMEDOR.Client.Lobby.UI
 		{
 			if (this.labelStamina != null)
 			{
-				TableHeader.TableHeader_CommonConfig data2 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "Stamina_Max", 0, 0, 0);
+				TableHeader.TableHeader_CommonConfig data2 = TableManager.GetData<TableHeader.TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "Stamina_Max");
 				// Always shows amount over maximum; Value1 must parse as an integer.
 				this.labelStamina.text = string.Format("{0}/{1}", data.playerData.GetDisplayStamina(), data2.Value1);
 				if (data.playerData.Stamina >= int.Parse(data2.Value1))
