@@ -176,7 +176,7 @@ namespace UnityEngine
             foreach (var f in Serialization.Fields(info.Type))
             {
                 JsonPropertyInfo p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
-                p.Get = f.GetValue;
+                p.Get = f.FieldType == typeof(string) ? o => f.GetValue(o) ?? "" : f.GetValue;  // a null string is written as 
                 p.Set = f.SetValue;
                 info.Properties.Add(p);
             }

@@ -57,10 +57,15 @@ namespace UnityEngine
             c.ResetState(this);
             components.Add(c);
             // Placeholders are made first, then the lifecycle runs, as after a scene's deserialization.
+            int children = transform.childCount;
             EngineHost.holdLifecycle++;
             try { Serialization.Fill(c); }
             finally { EngineHost.holdLifecycle--; }
-            EngineHost.Activate(this);
+            if (Live)
+            {
+                EngineHost.Enable(c);
+                foreach (Transform child in transform.children.Skip(children).ToArray()) EngineHost.Activate(child.gameObject);
+            }
             return c;
         }
 

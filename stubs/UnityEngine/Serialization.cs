@@ -71,7 +71,12 @@ namespace UnityEngine
             if (t == typeof(GameObject)) return new GameObject(name, owner);
             if (t == typeof(Transform)) return new GameObject(name, owner).transform;
             if (typeof(Component).IsAssignableFrom(t))
-                return Addable(t) && componentDepth < MaxComponentDepth ? new GameObject(name, owner).AddComponent(t) : null;
+            {
+                if (!Addable(t) || componentDepth >= MaxComponentDepth) return null;
+                Component c = new GameObject(name, owner).AddComponent(t);
+                if (c is Animation a) a.AddClip(a.clip = new AnimationClip { name = name }, name);  // a scene's animation has its clip
+                return c;
+            }
             if (typeof(Object).IsAssignableFrom(t)) return BlankAsset(t, name);
             Type element = ElementType(t);
             if (element is not null) return t.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(t);

@@ -58,6 +58,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath => Folder("persistent");
         public static string temporaryCachePath => Folder("cache");
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string bundleIdentifier => "com.Company.ProductName";
