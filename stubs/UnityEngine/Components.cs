@@ -165,25 +165,25 @@ namespace UnityEngine
     // Plays for its clip's length (in real time) unless looping; there is no sound output.
     public class AudioSource : Behaviour
     {
-        float left;   // seconds left of the non-looping clip or one-shot
+        float left, oneShotLeft;   // seconds left of the clip played and of one-shots
         bool playing, paused;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool isPlaying => playing && !paused;
+        public bool isPlaying => !paused && (playing || oneShotLeft > 0);
 
         public void Play() { playing = true; paused = false; left = clip?.length ?? 0f; }
-        public void PlayOneShot(AudioClip clip) { if (!playing || !loop) { playing = true; paused = false; left = Math.Max(left, clip?.length ?? 0f); } }
-        public void Stop() { playing = paused = false; }
+        public void PlayOneShot(AudioClip clip) => oneShotLeft = Math.Max(oneShotLeft, clip?.length ?? 0f);
+        public void Stop() { playing = paused = false; oneShotLeft = 0; }
         public void Pause() => paused = true;
 
-        internal override void AfterClone() => playing = paused = false;
+        internal override void AfterClone() => Stop();
         internal override void Tick()
         {
-            if (!playing || paused || loop) return;
-            left -= Time.unscaledDeltaTime;
-            if (left <= 0) playing = false;
+            if (paused) return;
+            oneShotLeft -= Time.unscaledDeltaTime;
+            if (playing && !loop && (left -= Time.unscaledDeltaTime) <= 0) playing = false;
         }
     }
 

@@ -209,8 +209,9 @@ namespace UnityEngine
                 }
                 root.transform.parent?.children.Remove(root.transform);
             }
-            else if (o is Component c && c is not Transform)
+            else if (o is Component c)
             {
+                if (c is Transform) return;  // a Transform goes with its GameObject only
                 Disable(c);
                 if (c.awoken) Magic.Call(c, "OnDestroy");
                 Forget(c);
