@@ -10,12 +10,12 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
     // No Java runtime here: calls returning an object give a new AndroidJavaObject, strings come back
-    // empty and other values as their defaults.
+    // empty and other values as their defaults; a call returning nothing is written to the log.
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) => Answer<T>();
-        public void Call(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args) => Debug.Log("Android: " + methodName + "(" + string.Join(", ", args) + ")");
         public T GetStatic<T>(string fieldName) => Answer<T>();
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>();
         public void Dispose() { }

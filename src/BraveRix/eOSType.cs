@@ -1,0 +1,8 @@
+namespace BraveRix
+{
+	public enum eOSType
+	{
+		eOSType_Android,
+		eOSType_IOS,
+	}
+}
