@@ -137,13 +137,13 @@ public class Authenticator : MonoSingleton<Authenticator>, IMessageListener
         packet.buildVersion = buildfileVersion;
         packet.resourceVersion = resVersion;
 
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.OnVersionCheck, packet);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2VSProtocol.VersionRequest, packet);
     }
 
     /// <summary>
     /// Version result flow: resources load first, and authentication starts only after they load.
     /// </summary>
-    [ProtocolMethod((RmiID)ProtocolMessageType.OnVersionResult, eMethodSequence.First)]
+    [ProtocolMethod(VS2CProtocol.VersionResult, eMethodSequence.First)]
     void OnVersionResult(Pack_VersionResult packet)
     {
         if (packet.errCode == ErrCode.Success)
@@ -186,10 +186,10 @@ public class Authenticator : MonoSingleton<Authenticator>, IMessageListener
         packet.platformType = CommonDefines.MarketType();
         packet.language = Application.systemLanguage.ToString();
 
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.OnAuthentication, packet);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2VSProtocol.AuthRequest, packet);
     }
 
-    [ProtocolMethod((RmiID)ProtocolMessageType.OnAuthenticationResult, eMethodSequence.First)]
+    [ProtocolMethod(VS2CProtocol.AuthResult, eMethodSequence.First)]
     void OnAuth(Pack_Authorization_Result packet)
     {
         IntantGUIDKey = packet.instantGUIDKey;
@@ -251,15 +251,15 @@ public class Authenticator : MonoSingleton<Authenticator>, IMessageListener
         packet.buildVersion = Singleton<VersionManager>.Instance.GetBundleVersion();
         packet.resVersion = Singleton<VersionManager>.Instance.GetResourceVersion();
 
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.OnGuidRegist, packet);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.RegistRequest, packet);
     }
-    [ProtocolMethod((RmiID)ProtocolMessageType.OnVerifyConnection, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.MatchVerifyConnection, eMethodSequence.First)]
     void OnVerifyConnection()
     {
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.OnConnectionRespond, null);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.MatchVerifyConnectionOK, null);
     }
 
-    [ProtocolMethod((RmiID)ProtocolMessageType.OnGuidRegistResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.RegistResult, eMethodSequence.First)]
     void OnRegistResult(Pack_FrontServerRegistResult packet)
     {        
         var unity_dt = new DateTime(packet.ticks);
@@ -284,7 +284,7 @@ public class Authenticator : MonoSingleton<Authenticator>, IMessageListener
         Singleton<UserManager>.Instance.LocalUser.playerData.MakeEquipGameList(Singleton<UserManager>.Instance.LocalUser.Items);
 
         MonoSingleton<SessionManager>.Instance.SetSessionState(SessionManager.eSessionState.Connected);
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.ONPing, null);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.PingRequest, null);
 
         // Stopped before starting so repeat logins never run two ping loops.
         StopCoroutine("SendPing");
@@ -301,13 +301,13 @@ public class Authenticator : MonoSingleton<Authenticator>, IMessageListener
         while (MonoSingleton<SessionManager>.Instance.IsConnected())
         {
             yield return new WaitForSeconds(10f);
-            MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.ONPing, null);
+            MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.PingRequest, null);
         }
     }
 
-    [ProtocolMethod((RmiID)ProtocolMessageType.ONPong, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PongRequest, eMethodSequence.First)]
     void PongRequest()
     {
-        MonoSingleton<SessionManager>.Instance.SendMessage((RmiID)ProtocolMessageType.ONPing, null);
+        MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.PingRequest, null);
     }
 }

@@ -61,7 +61,7 @@ public abstract class BasePhase : MonoBehaviourObject, IMessageListener
         this.SetActive(false);
     }
 
-    [ProtocolMethod(RmiID.gsPurchaseItemResult, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Second)]
     protected void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
         if (packet.errCode == ErrCode.Success)

@@ -29,7 +29,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         packet.list.AddRange(tableIds);
 
         Singleton<PopupUI>.Instance.PlayTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
-        NetworkCommon.SessionManager.Instance.SendMessage((RmiID)Protocol.RequestEquipItemChange, packet);
+        NetworkCommon.SessionManager.Instance.SendMessage(C2GSProtocol.EquipItem, packet);
     }
 
     public void RequestPurchaseItem(int shopTableId, string receiptStr = "", long purchaseKey = 0) //상품 구매 요청
@@ -47,7 +47,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
             packet.clientKey = purchaseKey;
         }
 
-        NetworkCommon.SessionManager.Instance.SendMessage((RmiID)Protocol.RequestPurchaseItem, packet);
+        NetworkCommon.SessionManager.Instance.SendMessage(C2GSProtocol.PurchaseItem, packet);
     }
 
     public void RequestRecoverItem(int tableId)     //아이템 복구 요청
@@ -57,7 +57,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         Pack_Int32 packet = new Pack_Int32();
         packet.integer = tableId;
 
-        NetworkCommon.SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRecoverItem, packet);
+        NetworkCommon.SessionManager.Instance.SendMessage(C2GSProtocol.RecoverItem, packet);
     }
 
     public void RequestChangeNickName(string nickname) // 닉네임 변경 요청
@@ -66,17 +66,17 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
         Pack_String packet = new Pack_String();
         packet.str = nickname;
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestChangeNickName, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.ChangeNickName, packet);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnLocalPlayerData, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
+    [ProtocolMethod(GS2CProtocol.PlayerData, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
     void OnLocalPlayerData() //유저 전체 데이터 응답
 	{
 		Player player = Singleton<UserManager>.Instance.LocalUser.playerData;
 		// The whole player record is overwritten in place from the raw message buffer.
 		player.SetMessage (Listener.InvokeMessage);
 	}
-    [ProtocolMethod((RmiID)Protocol.OnLocalPlayerPvPHistory, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
+    [ProtocolMethod(GS2CProtocol.PvPHistoryData, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
     void OnLocalPlayerPvPHistory()	//pvp 기록 응답
     {
         // The key is read from the raw buffer before parsing, so an existing history with that ID
@@ -93,7 +93,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
 		history.SetMessage(Listener.InvokeMessage);
     }
-    [ProtocolMethod((RmiID)Protocol.OnChangeItem, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
+    [ProtocolMethod(GS2CProtocol.GameItemData, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
     void OnGameItem()   //보유 아이템 피시 응답
     {
         long key = Convert.ToInt64(PackableUtil.GetDefaultKey(Listener.InvokeMessage, typeof(GameItem)));
@@ -108,7 +108,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         game_item.SetMessage(Listener.InvokeMessage);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnChangeEquipItemResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.EquipItemResult, eMethodSequence.First)]
     void OnEquipResult(Pack_ErrCode packet) //아이템 장착/해제 성공 실패 통보
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -123,7 +123,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         }
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRecoverItemResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.RecoverItemResult, eMethodSequence.First)]
     void OnRecoverItemResult(Pack_ErroCodeInt32 packet) //아이템 복구 성공 실패 통보
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -136,7 +136,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnPurchaseItemResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.First)]
     void OnPurchaseItemResult(Pack_PurchaseItems packet)    //아이템 구매 성공 실패 통보
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -150,7 +150,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         {
             for (int i = 0, i_max = packet.updateInfos.Count; i < i_max; i++)
             {
-                PurchaseUpdateInfo update_info = packet.updateInfos[i];
+                UpdateOrAddNotify update_info = packet.updateInfos[i];
                 TableHeader_ItemBase detail_table = Singleton<TableManager>.Instance.GetItemDetailData<TableHeader.TableHeader_ItemBase>(update_info.tableId);
 
                 if (detail_table == null)
@@ -175,12 +175,12 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         }
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRewardEvents, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.RewardEventList, eMethodSequence.First)]
     void OnRewardEvents(Pack_RewardEvent packet)
     {
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRewardGiftInfos, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.GiftInfos, eMethodSequence.First)]
     void OnRewardGiftInfos(Pack_Gift packet)
     {
         Pack_Gift _data = Singleton<GlobalData>.Instance.GiftData;
@@ -245,13 +245,13 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         NetworkCommon.Pack_Int32 packet = new Pack_Int32();
         packet.integer = tableId;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRecvReward_period, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.RecvPeriodReward, packet);
         // The touch block starts after the send here. A reply handled synchronously would stop it
         // before it starts.
         Singleton<PopupUI>.Instance.PlayTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRewardPeriodicInfos, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PeriodRewardItemList, eMethodSequence.First)]
     void OnPeriodRewardList(Pack_PeriodRewardItem packet)
     {
         foreach(var item in packet.list)
@@ -271,7 +271,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         }
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRewardPeriodicResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PeriodRewardResult, eMethodSequence.First)]
     void OnPeriodRewardResult(Pack_PeriodResult packet)
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -282,12 +282,12 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         NetworkCommon.Pack_Int64 packet = new Pack_Int64();
         packet.bigInt = giftID;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRecvReward_gift, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.RecvGift, packet);
 
         Singleton<PopupUI>.Instance.PlayTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRecvGiftResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.RecvGiftResult, eMethodSequence.First)]
     void OnRecvGiftResult(Pack_RewardItems packet)
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -303,7 +303,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         }
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnChangeNickNameResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.ChangeNickNameResult, eMethodSequence.First)]
     void OnRecvChangeNickName(NetworkCommon.Pack_ErrCode packet) // 닉네임 변경 응답
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
@@ -314,7 +314,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
     }
 
     #region Single
-    [ProtocolMethod((RmiID)Protocol.OnSingleResult, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
+    [ProtocolMethod(GS2CProtocol.SingleHistoryData, eMethodSequence.First), MethodParameter(ePackableArgumentType.InternalBuffer)]
     void OnSingleHistory()  // 싱글 돈벌기 데이터
     {
         long key = Convert.ToInt64(PackableUtil.GetDefaultKey(Listener.InvokeMessage, typeof(SingleHistory)));
@@ -342,10 +342,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         Singleton<GlobalData>.Instance.pre_level = Singleton<UserManager>.Instance.LocalUser.playerData.Level;
         Singleton<GlobalData>.Instance.pre_score = null;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSingleStart, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.SingleStart, packet);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnSingleStartResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.SingleStartResult, eMethodSequence.First)]
     void OnSingleStartResult(Pack_ErrCode packet)
     {
         if (packet.errCode == ErrCode.RankProperty_period_Changed)
@@ -369,10 +369,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         // The flag is cleared before sending so a result from the earlier run is not taken for
         // this one.
         Singleton<GlobalData>.Instance.receive_singleResult_packet = false;
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSingleEnd, new Pack_SingleEndResult { flag = isClear });
+        SessionManager.Instance.SendMessage(C2GSProtocol.SingleEndResult, new Pack_SingleEndResult { flag = isClear });
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnSingleEndResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.SingleEndResult, eMethodSequence.First)]
     void OnSingleEndResult(Pack_SingleResult packet)
     {
     }
@@ -381,17 +381,17 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
     #region Saga
     public void SendSagaStart()
     {
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSagaStart, null);
+        SessionManager.Instance.SendMessage(C2GSProtocol.SAGAStart, null);
     }
-    [ProtocolMethod((RmiID)Protocol.OnSagaStartResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.SAGAStartResult, eMethodSequence.First)]
     void OnSagaStartResult()
     {
     }
     public void SendSagaEnd()
     {
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSagaEnd, null);
+        SessionManager.Instance.SendMessage(C2GSProtocol.SAGAEnd, null);
     }
-    [ProtocolMethod((RmiID)Protocol.OnSagaEndResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.SAGAEndResult, eMethodSequence.First)]
     void OnSagaEndResult()
     {
     }
@@ -404,7 +404,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         // integer within the Int32 range or Parse throws.
         packet.i32HeartCnt = System.Int32.Parse(Singleton<GlobalData>.Instance.GetSagaDataInLocal().stamina.ToString());
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSagaStartVer2, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.SAGAStartVer2, packet);
     }
 
     public void SendSagaEndVer2(Enum_SingleRewardType eRewardType)
@@ -412,7 +412,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         Pack_SAGAEndVer2 packet = new Pack_SAGAEndVer2();
         packet.eRewardType = eRewardType;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestSagaEndVer2, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.SAGAEndVer2, packet);
     }
     #endregion
 
@@ -436,7 +436,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
         if (isRequest)
         {
-            SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRankProperties, null);
+            SessionManager.Instance.SendMessage(C2GSProtocol.RankProperties, null);
             // The timestamp is set on send, not on reply, so a lost reply still blocks retries for
             // 10 seconds.
             _lastRequestProperty = now;
@@ -444,7 +444,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         return isRequest;
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRankProperties, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.RankPropertiesResult, eMethodSequence.First)]
     void OnRankProperties(Pack_RankProperty packet)
     {
         // A period change still carries the new properties, so it is applied the same way as
@@ -460,7 +460,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         }
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRankPropertyUpdateAvailableInfo, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PropertyUpdateAvailableInfo, eMethodSequence.First)]
     void OnRankPropertyUpdateAvailableInfo(Pack_Bool packet)
     {
         Singleton<GlobalData>.Instance.IsAvailableRankInThisVersion = packet.flag;
@@ -473,10 +473,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         packet.rankType = type;
         packet.periodNumber = period;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRank, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.PeriodRankInfos, packet);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnRankRecords, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PeriodRankInfosResult, eMethodSequence.First)]
     void OnRankRecords(Pack_RankRecord packet)
     {
         if (packet.code == ErrCode.None)
@@ -494,10 +494,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
     public void RequestStamina()
     {
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestStamina_data, null);
+        SessionManager.Instance.SendMessage(C2GSProtocol.RequestStamina, null);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnResultStaminaData, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.ResultStamina, eMethodSequence.First)]
     void OnResultStamina(Pack_ErrCode packet)
     {
         Singleton<GlobalData>.Instance.request_stamina = false;
@@ -505,10 +505,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
 
     public void RequestMyRankRecord()
     {
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestMyRank, null);
+        SessionManager.Instance.SendMessage(C2GSProtocol.MyRankItem, null);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnMyRank, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.MyRankItemResult, eMethodSequence.First)]
     void OnMyRecord(Pack_MyRecord packet)
     {
         Singleton<RankingManager>.Instance.SetMyItem(packet.list);
@@ -522,10 +522,10 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         packet.token = fbToken;
         packet.nickname = fbnick;
 
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestAttachFacebook, packet);
+        SessionManager.Instance.SendMessage(C2GSProtocol.AccountAttachFaceBook, packet);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnAccountAttachResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.AccountAttachResult, eMethodSequence.First)]
     void OnAccountAttachResult(Pack_AttachResult packet)
     {
         if (packet.code == ErrCode.None)
@@ -546,16 +546,16 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         Pack_RequestRoulette packet = new Pack_RequestRoulette();
         packet.requestType = request;
 
-        NetworkCommon.SessionManager.Instance.SendMessage((RmiID)Protocol.RequestRoulette, packet);
+        NetworkCommon.SessionManager.Instance.SendMessage(C2GSProtocol.RequestRoulette, packet);
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnResultRoulette, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.ResultRoulette, eMethodSequence.First)]
     void OnResultRoulette(Pack_ResultRoulette packet)
     {
     }
     #endregion
 
-    [ProtocolMethod((RmiID)Protocol.OnDisconnectedNotify, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.DisconnectedNotify, eMethodSequence.First)]
     void OnDisconnectedNotify(Pack_ErrCode packet)
     {
         if (packet.errCode == ErrCode.Duplicated_Auth)
@@ -639,7 +639,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
     public void RequestPvPUserCount(bool force = false)
     {
         // The force flag is not used, so every call sends a request.
-        SessionManager.Instance.SendMessage((RmiID)Protocol.RequestPvpStageUserCount, null);
+        SessionManager.Instance.SendMessage(C2GSProtocol.PvPStageUserCountRequest, null);
     }
 
     List<MatchUserCountInfo> m_list_matchUserCountInfo = new List<MatchUserCountInfo>();
@@ -649,7 +649,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
         return m_list_matchUserCountInfo;
     }
 
-    [ProtocolMethod((RmiID)Protocol.OnPvpStageUserCountResult, eMethodSequence.First)]
+    [ProtocolMethod(GS2CProtocol.PvPStageUserCountResult, eMethodSequence.First)]
     void OnPvpStageUserCountResult(Pack_MatchUserCount packet)
     {
         // The list is replaced by the packet's list, not copied. Callers of GetUserCount that hold

@@ -536,7 +536,7 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
                         }
                         else
                         {
-                            MonoSingleton<SessionManager>.Instance.SendMessage(RmiID.CS_MatchReady, null);
+                            MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.RoundSync, null);
                             // The network-busy popup appears only if no answer arrives within
                             // NETBUSY_SHOWDELAY, which is 3 seconds. SetProcessingPopup(false)
                             // cancels it.
@@ -597,7 +597,7 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
 
                         if (IsNetPlay() && IsPvPMode() && _is_local_player)
                         {
-                            MonoSingleton<SessionManager>.Instance.SendMessage(RmiID.CS_MatchTimeEnd, null);
+                            MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.StartCheckTimeOut, null);
                         }
                     }
                     if (_is_local_player)
@@ -1551,14 +1551,14 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
                     // The request goes to the server and the arrow is launched at once without
                     // waiting. The server reply comes back later through SetFireEvent.
                     CheckScoreAfterMatchEnd(pack.hit.shotedList);
-                    MonoSingleton<SessionManager>.Instance.SendMessage(RmiID.CS_AddArrow, pack);
+                    MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.HitRequest, pack);
                     // manually calling
                     ProcessSetFire(shoot_id, data, false);
                 }
                 else
                 {
                     Pack_SingleHitRequest pack = GetSingleHitRequestFromShootData(shoot_player.TeamIndex, data);
-                    MonoSingleton<SessionManager>.Instance.SendMessage(RmiID.CS_AppendArrow, pack);
+                    MonoSingleton<SessionManager>.Instance.SendMessage(C2GSProtocol.HitSingleRequest, pack);
                     Pack_HitSync sync = GetHitSyncFromShootData(shoot_id, shoot_player.TeamIndex, data);
                     SetFireEvent(sync);
                 }

@@ -434,7 +434,7 @@ public class PanelChallengeTimeAttack : UIPopupPanelAttach
     #endregion
 
     #region Protocol
-    [ProtocolMethod((uint)RmiID.OnRankProperties, eMethodSequence.Third)]
+    [ProtocolMethod(GS2CProtocol.RankPropertiesResult, eMethodSequence.Third)]
     void OnRankProperties(Pack_RankProperty packet)
     {
         // A period change is handled like a normal reply, so the map is rebuilt for the new
@@ -469,7 +469,7 @@ public class PanelChallengeTimeAttack : UIPopupPanelAttach
     }
 
     #region Protocol
-    [ProtocolMethod((uint)RmiID.OnRankRecords, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.PeriodRankInfosResult, eMethodSequence.Second)]
     void OnRankRecords(Pack_RankRecord packet)
     {
         if (packet.code == ErrCode.OK)
@@ -530,7 +530,7 @@ public class PanelChallengeTimeAttack : UIPopupPanelAttach
         obj.ShowInfo();
     }
 
-    [ProtocolMethod((uint)RmiID.OnRewardGiftInfos, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.GiftInfos, eMethodSequence.Second)]
     void OnRewardGiftInfos(Pack_Gift packet)
     {
         var script = GetAttachedScript<UIObjectMenu>("ItemBarBottom");

@@ -573,7 +573,7 @@ public class PanelMinigameRoulette : UIPopupPanelAttach
 	/// <summary>
 	/// One handler serves both wheels; is_free_spin decides which wheel gets the reward ID.
 	/// </summary>
-	[NetworkCommon.ProtocolMethod(NetworkCommon.PROTOCOL.RESULT_GET_ROULETTE, NetworkCommon.eMethodSequence.Third)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.ResultRoulette, NetworkCommon.eMethodSequence.Third)]
 	void OnResultRoulette(NetworkCommon.Pack_ResultRoulette packet)
 	{
 		MonoSingleton<SoundManager>.Instance.PlayClip( AttachedSoundData.UI_ROULETTE_START );
@@ -628,7 +628,7 @@ public class PanelMinigameRoulette : UIPopupPanelAttach
 		Singleton<GameObjectNetworkFrame>.Instance.ReqeustRoulette(TableHeader.Enum_RouletteType.PremiumRoulette);
 	}
 
-	[NetworkCommon.ProtocolMethod(NetworkCommon.PROTOCOL.RESULT_PURCHASEITEMS, NetworkCommon.eMethodSequence.Fourth)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.PurchaseItemResult, NetworkCommon.eMethodSequence.Fourth)]
 	void OnPurchaseItemResult(NetworkCommon.Pack_PurchaseItems packet)
 	{
 		// Purchase results for other store items are ignored.
@@ -685,7 +685,7 @@ public class PanelMinigameRoulette : UIPopupPanelAttach
         }
     }
 
-	[NetworkCommon.ProtocolMethod(NetworkCommon.PROTOCOL.RESULT_PERIODICREWARD, NetworkCommon.eMethodSequence.Third)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.PeriodRewardResult, NetworkCommon.eMethodSequence.Third)]
 	void OnPeriodRewardResult(NetworkCommon.Pack_PeriodResult packet)
 	{
 		var table_data = TableManager.GetData<TableHeader.TableHeader_RewardCenter>(TableManager.TableType.RewardCenter, packet.requestTableID);

@@ -501,7 +501,7 @@ public class PanelModeSelect : UIPopupPanelAttach
 	{
 		Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
 		
-		if (packet.errCode == ErrorCode.Success)
+		if (packet.errCode == ErrCode.Success)
 		{
 			UpdateChallengeRecord();
 			SetMDate();

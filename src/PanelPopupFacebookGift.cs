@@ -47,10 +47,10 @@ public class PanelPopupFacebookGift : UINetPopupPanel
     /// Runs on the server's account-attach reply. Only failures show a message, with the result
     /// code as the body.
     /// </summary>
-    [ProtocolMethod(RmiID.Ps2C_AccountAttachResult, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.AccountAttachResult, eMethodSequence.Second)]
     void OnAccountAttachResult(Pack_AttachResult packet)
     {
-        if (packet.code != Protocol.Result.Success)
+        if (packet.code != ErrCode.Success)
         {
             PanelPopupMessage popup = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupNetMsg");
             popup.SetData(

@@ -212,11 +212,11 @@ public class PanelPopupLastItem : UINetPopupPanel
         }
     }
 
-    [ProtocolMethod(RmiID.Ps2C_PurchaseItemResult, eMethodSequence.Third)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Third)]
     void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
         // Matching the store ID ignores purchase replies meant for other panels.
-        if (packet.errCode == Protocol.Result.Success && packet.shopID == m_store_id)
+        if (packet.errCode == ErrCode.Success && packet.shopID == m_store_id)
         {
             ExecuteCallback(true);
 

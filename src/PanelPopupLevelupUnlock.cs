@@ -3,7 +3,6 @@ using UnityEngine;
 using TableHeader;
 using I2.Loc;
 using NetworkCommon;
-using Protocol;
 
 /// <summary>
 /// Level-up popup that shows up to objIcon.Length newly unlocked items; clicking one, or the shop

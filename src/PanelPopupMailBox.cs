@@ -457,7 +457,7 @@ public class PanelPopupMailBox : UIPopupPanelAttach
 		list.Add(paybackInfo);
 	}
 
-	[NetworkCommon.ProtocolMethod(Protocol.RmiID.Reward_Res_Gift, NetworkCommon.eMethodSequence.Fourth)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.RecvGiftResult, NetworkCommon.eMethodSequence.Fourth)]
 	private void OnRecvGiftResult(NetworkCommon.Pack_RewardItems packet)
 	{
 		// The list is reset before the result is handled, so that the claimed gift no longer
@@ -533,14 +533,14 @@ public class PanelPopupMailBox : UIPopupPanelAttach
 		UpdateBadgeCounts();
 	}
 
-	[NetworkCommon.ProtocolMethod(Protocol.RmiID.Pack_LocalPlayerData, NetworkCommon.eMethodSequence.Fourth)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.PlayerData, NetworkCommon.eMethodSequence.Fourth)]
 	private void OnLocalPlayerData()
 	{
 		GetAttachedScript<UIObjectProfile>("ItemBarMain").SetData(Singleton<UserManager>.Instance.LocalUser);
 	}
 	
 
-	[NetworkCommon.ProtocolMethod(Protocol.RmiID.Reward_Res_GiftList, NetworkCommon.eMethodSequence.Second)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.GiftInfos, NetworkCommon.eMethodSequence.Second)]
 	void OnRewardGiftInfos(NetworkCommon.Pack_Gift packet)
 	{
 		UpdateBadgeCounts();

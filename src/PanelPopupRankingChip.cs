@@ -619,7 +619,7 @@ public class PanelPopupRankingChip : UINetPopupPanel
 
 	#region RMI PROTOCOL - Receive
 
-	[ProtocolMethod((Nettention.Proud.RmiID)Protocol.NC_RANK_PROPERTIES, eMethodSequence.Third)]
+	[ProtocolMethod(GS2CProtocol.RankPropertiesResult, eMethodSequence.Third)]
 	private void OnRankProperties(Pack_RankProperty packet)
 	{
 		// Both success and "same as before" lead to a league request, so a properties reply always
@@ -635,7 +635,7 @@ public class PanelPopupRankingChip : UINetPopupPanel
 		}
 	}
 
-	[ProtocolMethod((Nettention.Proud.RmiID)Protocol.NC_RANK_RECORDS, eMethodSequence.Third)]
+	[ProtocolMethod(GS2CProtocol.PeriodRankInfosResult, eMethodSequence.Third)]
 	private void OnRankRecords(Pack_RankRecord packet)
 	{
 		// 로딩 비활성화

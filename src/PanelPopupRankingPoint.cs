@@ -150,12 +150,12 @@ public class PanelPopupRankingPoint : UINetPopupPanel
 
 	#region RMI PROTOCOL - Receive
 
-	[ProtocolMethod((Nettention.Proud.RmiID)Protocol.NC_RANK_PROPERTIES, eMethodSequence.Third)]
+	[ProtocolMethod(GS2CProtocol.RankPropertiesResult, eMethodSequence.Third)]
 	private void OnRankProperties(Pack_RankProperty packet)
 	{
 	}
 
-	[ProtocolMethod((Nettention.Proud.RmiID)Protocol.NC_RANK_RECORDS, eMethodSequence.Third)]
+	[ProtocolMethod(GS2CProtocol.PeriodRankInfosResult, eMethodSequence.Third)]
 	private void OnRankRecords(Pack_RankRecord packet)
 	{
 		// 로딩 비활성화

@@ -294,7 +294,7 @@ public class PanelPopupReset : UINetPopupPanel
 	// --------------------------------------------------------------------------
 	// ------------------------------ Packet Proc -------------------------------
 	// --------------------------------------------------------------------------
-	[ProtocolMethod((RmiID)ProtocolID.PurchaseItemResult, eMethodSequence.Fourth)]
+	[ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Fourth)]
 	void OnPurchaseItemResult(Pack_PurchaseItems packet)
 	{
 		// Other popups may receive the same packet, so only results for this store id are handled.

@@ -137,7 +137,7 @@ public class PanelPopupRewardCenter : UINetPopupPanel
 	// --------------------------------------------------------------------------
 	// ------------------------------ Packet Proc -------------------------------
 	// --------------------------------------------------------------------------
-	[ProtocolMethod((Nettention.Proud.RmiID)ProtocolID.PeriodRewardItem, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.PeriodRewardItemList, eMethodSequence.Second)]
 	void OnPeriodRewardList(Pack_PeriodRewardItem packet)
 	{
 		if(packet.list.Count > 0)
@@ -145,7 +145,7 @@ public class PanelPopupRewardCenter : UINetPopupPanel
 		}
 	}
 
-	[ProtocolMethod((Nettention.Proud.RmiID)ProtocolID.PeriodRewardResult, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.PeriodRewardResult, eMethodSequence.Second)]
 	void OnPeriodRewardResult(Pack_PeriodResult packet)
 	{
 		var table = TableManager.GetData<TableHeader.TableHeader_RewardCenter>(TableManager.TableType.RewardCenter, packet.requestTableID);

@@ -111,7 +111,7 @@ public class PanelPopupShopItems : PanelPopupShopCommon
     /// Shows the completion popup with the stored purchase's item ID and amount; the packet itself
     /// is not read.
     /// </summary>
-    [ProtocolMethod(RmiID.RmiID_S2C_EventS2C_PurchaseItemResult, eMethodSequence.Fifth)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Fifth)]
     private void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
         List<PanelPopupMailBox.RewardData> listReward = new List<PanelPopupMailBox.RewardData>();

@@ -102,7 +102,7 @@ public class PanelPopupShopStamina : PanelPopupShopCommon
     /// Runs on every local player data packet, not only on a purchase result, and shows a
     /// completion popup with the stored purchase's amount as stamina.
     /// </summary>
-    [ProtocolMethod(RmiID.RmiID_S2C_EventS2C_LocalPlayerData, eMethodSequence.Third)]
+    [ProtocolMethod(GS2CProtocol.PlayerData, eMethodSequence.Third)]
     private void OnLocalPlayerData()
     {
         List<PanelPopupMailBox.RewardData> listReward = new List<PanelPopupMailBox.RewardData>();

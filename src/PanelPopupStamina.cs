@@ -224,7 +224,7 @@ public class PanelPopupStamina : UINetPopupPanel
         }
     }
 
-    [ProtocolMethod(RmiID.RmiID_S2C_EventS2C_PurchaseItemResult, eMethodSequence.Third)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Third)]
     private void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
         Singleton<PopupUI>.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);

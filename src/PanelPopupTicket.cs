@@ -123,7 +123,7 @@ public class PanelPopupTicket : UINetPopupPanel
     /// Reports the stored purchase's amount as stamina, whatever was bought, and does not check the
     /// packet's error code.
     /// </summary>
-    [ProtocolMethod(RmiID.RmiID_S2C_EventS2C_PurchaseItemResult, eMethodSequence.Fifth)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Fifth)]
     private void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
         List<PanelPopupMailBox.RewardData> listReward = new List<PanelPopupMailBox.RewardData>();

@@ -441,7 +441,7 @@ public class PanelPopupTimeRaceResult : UINetPopupPanel
     // ================================================================
     // Proud Net Message
     // ================================================================
-	[NetworkCommon.ProtocolMethod(Protocol.PSCRmi.RmiID.OnSingleEndResult, NetworkCommon.eMethodSequence.Third)]
+	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.SingleEndResult, NetworkCommon.eMethodSequence.Third)]
     private void OnSingleEndResult(NetworkCommon.Pack_SingleResult packet)
     {
         if (packet.errCode == NetworkCommon.ErrCode.None)

@@ -477,7 +477,7 @@ public class PanelPvPSelect : UIPopupPanelAttach {
 		// The packet touch block is lifted even when the response carries an error code.
 		Singleton < PopupUI >.Instance.StopTouchDefence(PopupUI.TOUCH_DEFENCE_TYPE.PACKET);
 		
-		if( packet.errCode == NetworkCommon.ErrorCode.noError ) {
+		if( packet.errCode == NetworkCommon.ErrCode.Success ) {
 			UpdateChallengeRecord();
 			SetMDate();
 		}

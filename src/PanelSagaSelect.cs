@@ -862,16 +862,16 @@ public class PanelSagaSelect : UIPopupPanelAttach
     }
     
     #region network
-    [ProtocolMethod(RmiName.PurchaseItems, eMethodSequence.Fourth)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Fourth)]
     void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
-	    if( packet.errCode == ErrorInfo.Code.NONE )
+	    if( packet.errCode == ErrCode.None )
         {
             GetAttachedScript<UIObjectProfile>("ItemBarMain").SetData( UserManager.Instance.LocalUser );
         }
     }
 
-    [ProtocolMethod(RmiName.RewardGiftInfos, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.GiftInfos, eMethodSequence.Second)]
     void OnRewardGiftInfos(Pack_Gift packet)
     {
         GetAttachedScript<UIObjectMenu>("ItemBarBottom").SetGiftboxBadge();

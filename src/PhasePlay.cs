@@ -49,7 +49,7 @@ public class PhasePlay : BasePhase {
 	/// </summary>
 	protected override void OnNetEvent(object sender, NetworkStateEventArgs arg) {
 		switch(arg.NetState) {
-			case NetworkLibrary.NetState.Disconnected:
+			case NetworkState.Close:
 				if(Singleton<GlobalData>.Instance.game_mode == CommonDefines.GameMode.Saga) {
 					MCGoliathManager.Instance.EventSagaEnd(CommonDefines.ScoreGrade.None,
 														   Singleton<GlobalData>.Instance.saga_score,
@@ -265,7 +265,7 @@ public class PhasePlay : BasePhase {
     }
 
     #region network methods
-    [ProtocolMethod(RmiID.Match_UpdateEquipmentRes, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.EquipItemResult, eMethodSequence.Second)]
     protected void OnEquipResult(Pack_ErrCode packet) {
         if(packet.errCode != NetworkCommon.ErrCode.Success) {
             return;
@@ -277,7 +277,7 @@ public class PhasePlay : BasePhase {
 		VolatileMonoSingleton<InGameManager>.Instance_noneCreate.UpdateEquipment(true);
     }
 
-	[ProtocolMethod(RmiID.Match_RecoverItemRes, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.RecoverItemResult, eMethodSequence.Second)]
     protected void OnRecoverItemResult(Pack_ErroCodeInt32 packet) {
         if(VolatileMonoSingleton<InGameManager>.Instance_noneCreate == null) {
             return;
@@ -285,7 +285,7 @@ public class PhasePlay : BasePhase {
 		VolatileMonoSingleton<InGameManager>.Instance_noneCreate.UpdateEquipment(true);
     }
 
-	[ProtocolMethod(RmiID.Match_ChangedCompetitorEquip, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.CompetitorEquipChanged, eMethodSequence.Second)]
     protected void OnCompetitorEquipChanged() {
         if(VolatileMonoSingleton<InGameManager>.Instance_noneCreate == null) {
             return;
@@ -293,7 +293,7 @@ public class PhasePlay : BasePhase {
         VolatileMonoSingleton<InGameManager>.Instance_noneCreate.UpdateEquipment(false);
     }
 
-	[ProtocolMethod(RmiID.Match_UseItemRes, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.UseItemResult, eMethodSequence.Second)]
 	protected void OnUseItemResult(Pack_UseItem packet) {
 		if(VolatileMonoSingleton<InGameManager>.Instance_noneCreate == null) {
             return;
@@ -319,7 +319,7 @@ public class PhasePlay : BasePhase {
 	/// Only the local player's exit matters: with the pause popup open the game exits normally;
 	/// otherwise, if no match-end has arrived, the app resets.
 	/// </summary>
-	[ProtocolMethod(RmiID.Match_ExitRes, eMethodSequence.Fourth)]
+	[ProtocolMethod(GS2CProtocol.MatchPlayerLeave, eMethodSequence.Fourth)]
 	private void OnPlayerLeave(Pack_Int64 data) {
 		if(data.bigInt == Singleton<UserManager>.Instance.LocalUser.ID) {
 			var pause = Singleton<PopupUI>.Instance_noneCreate.GetPanel<PanelPopupPause>("PanelPopupPause");

@@ -108,7 +108,7 @@ public class PhasePvP : BasePhase {
                         pvpTableID = Singleton<GlobalData>.Instance.selected_pvp_id,
                     };
 
-                    SessionManager.Instance.SendMessage(RmiID.Match_JoinReq, packet);
+                    SessionManager.Instance.SendMessage(C2GSProtocol.MatchEnterRequest, packet);
 
 					_VSMatchingPopup = Singleton<PopupUI>.Instance.GetPanel<PanelVSMatching>("PanelVSMatching");
                     UIPopupPanelManager.PlayPopup(_VSMatchingPopup);
@@ -183,8 +183,8 @@ public class PhasePvP : BasePhase {
 						// When the field cannot be built the client clears and still sends the
 						// state change and start request so the server side is not left waiting.
 						VolatileMonoSingleton<InGameManager>.Instance_noneCreate.Clear();
-						SessionManager.Instance.SendMessage(RmiID.Match_ChangeState, null);
-						SessionManager.Instance.SendMessage(RmiID.Match_StartReq, null);
+						SessionManager.Instance.SendMessage(C2GSProtocol.ReadyToMatch, null);
+						SessionManager.Instance.SendMessage(C2GSProtocol.MatchLeave, null);
                     } else {
                         ChangeState(State.SendReadyToStart);
                     }
@@ -198,7 +198,7 @@ public class PhasePvP : BasePhase {
                     // 2. do nothing
                     // ------------------------------------
                     if(m_isMatchEntered) {
-                        SessionManager.Instance.SendMessage(RmiID.Match_ChangeState, null);
+                        SessionManager.Instance.SendMessage(C2GSProtocol.ReadyToMatch, null);
                     }
                 }
                 break;
@@ -330,7 +330,7 @@ public class PhasePvP : BasePhase {
 
 	private void onClickBack() {
 		if(m_isMatchEntered) {
-			SessionManager.Instance.SendMessage(RmiID.Match_CancelReq, null);
+			SessionManager.Instance.SendMessage(C2GSProtocol.MatchEnterCancel, null);
 		}
 	}
 
@@ -362,7 +362,7 @@ public class PhasePvP : BasePhase {
     #endregion
 
     #region network method
-    [ProtocolMethod(RmiID.Match_JoinRes, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.MatchEnterResult, eMethodSequence.Second)]
     private void OnMatchEnter(Pack_ErrCode packet) {
         if(packet.errCode == NetworkCommon.ErrCode.Success) {
             m_isMatchEntered = true;
@@ -372,7 +372,7 @@ public class PhasePvP : BasePhase {
         switch(packet.errCode) {
             // On a state mismatch the start request is still sent before the player is sent back.
             case ErrCode.MatchStateMismatch:
-                SessionManager.Instance.SendMessage(RmiID.Match_StartReq, null);
+                SessionManager.Instance.SendMessage(C2GSProtocol.MatchLeave, null);
 
                 var panel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
                 panel.SetData(CommonDefines.MessageType.OK,
@@ -404,7 +404,7 @@ public class PhasePvP : BasePhase {
     /// The back button is re-enabled on any reply; only success and the AI-off expiry code leave
     /// the stage.
     /// </summary>
-    [ProtocolMethod(RmiID.Match_CancelRes, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.MatchEnterCancel, eMethodSequence.Second)]
     private void OnMatchCancel(Pack_ErrCode packet) {
 		if(_VSMatchingPopup != null) {
 			_VSMatchingPopup.BackBtnActivate();
@@ -435,7 +435,7 @@ public class PhasePvP : BasePhase {
     /// <summary>
     /// The server's seed is kept for asset reservation in AssetLoad.
     /// </summary>
-    [ProtocolMethod(RmiID.Match_StartRes, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.MatchInfo, eMethodSequence.Second)]
     private void OnMatchInfo(Pack_MatchInfo packet) {
         m_nSeed = packet.randomSeed;
         m_isMatchEntered = true;
@@ -443,12 +443,12 @@ public class PhasePvP : BasePhase {
         ChangeState(State.GetRival);
     }
 
-    [ProtocolMethod(RmiID.Match_fighting, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.MatchStart, eMethodSequence.Second)]
     private void OnMatchStart() {
         SetReadyToStart();
     }
 
-	[ProtocolMethod(RmiID.Match_End, eMethodSequence.Second)]
+	[ProtocolMethod(GS2CProtocol.MatchEnd, eMethodSequence.Second)]
 	private void OnMatchEnd(Pack_MatchEnd data) {
 		m_isMatchEntered = false;
 
@@ -458,7 +458,7 @@ public class PhasePvP : BasePhase {
         }
 	}
 
-    [ProtocolMethod(RmiID.Match_ExitRes, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.MatchPlayerLeave, eMethodSequence.Second)]
     private void OnPlayerLeave(Pack_Int64 data) {
         if(m_isMatchEntered) {
             if(data.bigInt == Singleton<UserManager>.Instance.LocalUser.ID) {

@@ -570,7 +570,7 @@ namespace NetworkCommon
             switch (command)
             {
                 // Heartbeats do not start the slow-response timer.
-                case RmiID.gsHeartBeat:
+                case C2GSProtocol.PingRequest:
                     return false;
             }
             return true;

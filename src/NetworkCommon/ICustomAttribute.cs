@@ -1,0 +1,9 @@
+namespace NetworkCommon
+{
+    /// <summary>
+    /// Marks the attributes MessageListener reads from a handler method.
+    /// </summary>
+    public interface ICustomAttribute
+    {
+    }
+}
