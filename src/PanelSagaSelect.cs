@@ -212,7 +212,7 @@ public class PanelSagaSelect : UIPopupPanelAttach
                 }
                 else
                 {
-                    texMyPic.mainTexture = MonoSingleton<ResourceManager>.Instance.GetDefaultProfileImg(UserManager.Instance.LocalUser.playerData.NickName);
+                    texMyPic.mainTexture = MonoSingleton<ResourceManager>.Instance.GetDefaultProfileImg(UserManager.Instance.LocalUser.playerData.NickName, false);
                     
                     if (string.IsNullOrEmpty(UserManager.Instance.LocalUser.playerData.FBUserID) == false)
                     {

@@ -291,7 +291,7 @@ public class PhasePvP : BasePhase {
         var list = data.GetEquipResources();
         for (int i = 0, count = list.Count; i < count; ++i) {
             string resPath = list[i].Value;
-            MonoSingleton<ResourceManager>.Instance.LoadGameObject(resPath, ResourceManager.ObjType.Unit, null, true);
+            MonoSingleton<ResourceManager>.Instance.LoadGameObject(resPath, 2, null, true);
         }
     }
 

@@ -175,6 +175,7 @@ namespace UnityEngine
 
         public void Play() { playing = true; paused = false; left = clip?.length ?? 0f; }
         public void PlayOneShot(AudioClip clip) => oneShotLeft = Math.Max(oneShotLeft, clip?.length ?? 0f);
+        public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
         public void Stop() { playing = paused = false; oneShotLeft = 0; }
         public void Pause() => paused = true;
 
