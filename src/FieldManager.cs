@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TableHeader;
-using PlayRule;
+using static PlayRule;
 using System;
 using UnityEngine.SceneManagement;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PlayRule;
+using static PlayRule;
 using TableHeader;
 using I2.Loc;
 
