@@ -6,10 +6,10 @@ namespace TableHeader
     /// </summary>
     public enum Enum_EquipType
 	{
+		none,
 		Bow,
 		Arrow,
 		Crosshair,
 		Arm,
-		none
 	}
 }
