@@ -86,7 +86,7 @@ public abstract class BasePhase : MonoBehaviourObject, IMessageListener
         else
         {
             PanelPopupMessage ppm = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-            ppm.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_PurchaseError"), null);
+            ppm.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_PurchaseError"), (Callback)null);
             UIPopupPanelManager.PlayPopup(ppm);
         }
     }
@@ -257,7 +257,7 @@ public abstract class BasePhase : MonoBehaviourObject, IMessageListener
 
         if (type == global::CommonDefines.MessageType.Quit)
         {
-            ppm.SetData(type, title, data, delegate
+            ppm.SetData(type, title, data, delegate()
             {
                 QuitApplication();
             });

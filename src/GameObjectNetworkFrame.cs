@@ -605,7 +605,7 @@ public class GameObjectNetworkFrame : Singleton<GameObjectNetworkFrame>, Network
                 string message = I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_PurchaseError");
 
                 var popup = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-                popup.SetData(CommonDefines.MessageType.OK, message, null);
+                popup.SetData(CommonDefines.MessageType.OK, message, (Callback)null);
                 UIPopupPanelManager.PlayPopup(popup);
             }
         }

@@ -497,7 +497,7 @@ public class GlobalData : Singleton<GlobalData>
 		if (rewards == null) 
 		{
 			var popup = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-			popup.SetData(CommonDefines.MessageType.OK, LocalizationManager.GetTermTranslation("MessageBox_Completed"), null);
+			popup.SetData(CommonDefines.MessageType.OK, LocalizationManager.GetTermTranslation("MessageBox_Completed"), (Callback)null);
 			UIPopupPanelManager.PlayPopup(popup);
 		} 
 		else 

@@ -250,7 +250,7 @@ public class InGameUI : VolatileMonoSingleton<InGameUI>
 		m_bShowWindData = false;
 	}
 
-    public void UpdateTimer(float time, float rate, bool is_turn)
+    public void UpdateTimer(float time, float rate, bool is_turn = false)
     {
         scriptGameUI.UpdateTime(time, rate, is_turn);
         UIEffectManager.Instance.UpdateTime(time, rate, is_turn);

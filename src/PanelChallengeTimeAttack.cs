@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using NetworkCommon;
 using TableHeader;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Time-attack challenge screen: stage map with progress flag, stage list, ranking entry, ranking

@@ -3,6 +3,7 @@ using Nettention.Proud;
 using System.Collections.Generic;
 using TableHeader;
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 public class PanelEquipment : UIPopupPanelAttach
 {
@@ -1211,7 +1212,7 @@ public class PanelEquipment : UIPopupPanelAttach
         if (havingItem != null && havingItem.DurablePoint + shopData.Amount > item.MaxAmount)
         {
             var msg = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-            msg.SetData(CommonDefines.MessageType.OK, string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Noti_ItemMaxOut"), item.MaxAmount), null);
+            msg.SetData(CommonDefines.MessageType.OK, string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Noti_ItemMaxOut"), item.MaxAmount), (Callback)null);
             UIPopupPanelManager.PlayPopup(msg);
 
             return false;

@@ -1,6 +1,7 @@
 using Nettention.Proud;
 using NetworkCommon;
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// PvP panel adding profiles, emoticons and a timeout animation on top of the item panel.

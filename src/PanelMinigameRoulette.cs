@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using MIMEDOR.Client.Lobby.UI;
 
 public class PanelMinigameRoulette : UIPopupPanelAttach
 {

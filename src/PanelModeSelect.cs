@@ -5,6 +5,7 @@ using NetworkCommon;
 using TableHeader;
 using static CommonDefines;
 using I2.Loc;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Main menu panel. Wires mode buttons and side buttons, shows the league ranking reset countdown,

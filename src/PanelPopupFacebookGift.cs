@@ -57,7 +57,7 @@ public class PanelPopupFacebookGift : UINetPopupPanel
                 CommonDefines.MessageType.OK,
                 I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_FacebookLoginError"),
                 string.Format(packet.code.ToString()),
-                null
+                (Callback)null
                 );
             // 20 is passed to PlayTopPopup so the error is raised above this popup.
             UIPopupPanelManager.PlayTopPopup(popup, 20);

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using TableHeader;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Mailbox popup. Only the Mail tab lists gifts; the friend-gift tab always shows an empty list and

@@ -210,7 +210,7 @@ public class PanelPopupOption : UINetPopupPanel
 		if (packet.code != ErrCode.Success)
 		{
 			PanelPopupMessage panel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupNetMsg");
-			panel.SetData(CommonDefines.MessageType.OK, LocalizationManager.GetTermTranslation("MessageBox_FacebookLoginError"), string.Format(packet.code.ToString(), new object[0]), null);
+			panel.SetData(CommonDefines.MessageType.OK, LocalizationManager.GetTermTranslation("MessageBox_FacebookLoginError"), string.Format(packet.code.ToString(), new object[0]), (Callback)null);
 			UIPopupPanelManager.PlayTopPopup(panel, 20);
 		}
 	}

@@ -2,6 +2,7 @@ using NetworkCommon;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Refund gift list; a single item view takes precedence over the scrolling list.

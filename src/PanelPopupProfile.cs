@@ -2,6 +2,7 @@ using I2.Loc;
 using Nettention.Proud;
 using NetworkCommon;
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Profile popup for the local player or the rival; which one is set by Show before the popup

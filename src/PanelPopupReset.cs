@@ -146,7 +146,7 @@ public class PanelPopupReset : UINetPopupPanel
 			if(m_period < latestKey)
 			{
 				PanelPopupMessage popupPanel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-				popupPanel.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeResetLimitTitle"), I2.Loc.LocalizationManager.GetTermTranslation("NewSeasonStart"));
+				popupPanel.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeResetLimitTitle"), I2.Loc.LocalizationManager.GetTermTranslation("NewSeasonStart"), (Callback)null);
 				UIPopupPanelManager.PlayPopup(popupPanel);
 
 				return;
@@ -159,7 +159,7 @@ public class PanelPopupReset : UINetPopupPanel
 			if(level == null || (int)level.AchievementByIndex(0) == 0)
 			{
 				PanelPopupMessage popupPanel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>("PanelPopupMessage");
-				popupPanel.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeResetLimitTitle"), I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeNotAvailable"));
+				popupPanel.SetData(CommonDefines.MessageType.OK, I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeResetLimitTitle"), I2.Loc.LocalizationManager.GetTermTranslation("Reset_ChallengeNotAvailable"), (Callback)null);
 				UIPopupPanelManager.PlayPopup(popupPanel);
 
 				return;

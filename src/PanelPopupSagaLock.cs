@@ -1,5 +1,6 @@
 using UnityEngine;
 using NetworkCommon;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Notice for a locked level, offering online play when in a net game or an application restart

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using NetworkCommon;
 using TableHeader;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Shop frame holding one category panel at a time in _popup_shop[0], with the stamina timer and

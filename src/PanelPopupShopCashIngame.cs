@@ -4,6 +4,7 @@ using UnityEngine;
 using TableHeader;
 using NetworkCommon;
 using I2.Loc;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Cash shop opened during play, with its own close button and profile bar. The callback runs

@@ -4,6 +4,7 @@ using UnityEngine;
 using TableHeader;
 using NetworkCommon;
 using I2.Loc;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Chip shop opened during play; the close callback runs before Out.

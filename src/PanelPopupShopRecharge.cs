@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using I2.Loc;
+using TableHeader;
 
 /// <summary>
 /// Confirms paying chips. When the player is short, it sends them to a chip shop instead of

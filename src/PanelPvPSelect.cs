@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Panel pv p select.

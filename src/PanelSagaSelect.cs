@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Prime31;
 using TableHeader;
 using NetworkCommon;
+using MIMEDOR.Client.Lobby.UI;
 
 public class PanelSagaSelect : UIPopupPanelAttach
 {

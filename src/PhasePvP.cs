@@ -378,7 +378,7 @@ public class PhasePvP : BasePhase {
                 panel.SetData(CommonDefines.MessageType.OK,
 					I2.Loc.LocalizationManager.GetTermTranslation("Network_Cutoff"),
 					I2.Loc.LocalizationManager.GetTermTranslation("Match_Error"),
-					delegate {
+					delegate() {
 						BackToMainMenu();
 					});
                 UIPopupPanelManager.PlayPopup(panel);
@@ -390,7 +390,7 @@ public class PhasePvP : BasePhase {
                     panel2.SetData(CommonDefines.MessageType.OK,
 						I2.Loc.LocalizationManager.GetTermTranslation("Network_Cutoff"),
 						packet.errCode.ToString(),
-						delegate { 
+						delegate() { 
 						BackToMainMenu();
 						});
 
@@ -424,7 +424,7 @@ public class PhasePvP : BasePhase {
 			panel.SetData(CommonDefines.MessageType.OK, 
 				I2.Loc.LocalizationManager.GetTermTranslation("Network_Cutoff"),
 				I2.Loc.LocalizationManager.GetTermTranslation("Match_Error"),
-				delegate {
+				delegate() {
 					m_isMatchEntered = false;
 					BackToMainMenu();
 				});

@@ -94,7 +94,7 @@ public class UIObjectEquipment : MonoBehaviour
 		}
 	}
 
-	public void SelectedItem(bool enabled)
+	public void SelectedItem(bool enabled = true)
 	{
 		objSelected.SetActive(enabled);
 	}
@@ -104,7 +104,7 @@ public class UIObjectEquipment : MonoBehaviour
 		objPurchased.SetActive(enabled);
 	}
 
-	public void EquippedItem(bool enabled)
+	public void EquippedItem(bool enabled = true)
 	{
 		objEquipped.SetActive(enabled);
 	}

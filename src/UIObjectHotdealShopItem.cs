@@ -13,7 +13,7 @@ public class UIObjectHotdealShopItem : UIObjectShopItem
 	#region NGUI Methods
 	#endregion
 
-	public void Activate(int[] purchased_id)
+	public void Activate(int[] purchased_id = null)
 	{
 		TableHeader_Hotdeal hotdeal_data = Singleton<TableManager>.Instance.GetHotdealData(purchased_id);
 

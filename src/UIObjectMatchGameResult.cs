@@ -188,8 +188,8 @@ public class UIObjectMatchGameResult : MonoBehaviour
 
 	private void SetPlayerData()
 	{
-		playerData[0].labelTrophy.text = "0";
-		playerData[1].labelTrophy.text = "0";
+		this.playerData[0].labelTrophy.text = "0";
+		this.playerData[1].labelTrophy.text = "0";
 		// The local player always gets the blue profile back and the rival the red one, whichever
 		// side they sit on.
 		Player playerData = Singleton<UserManager>.Instance.LocalUser.playerData;

@@ -50,7 +50,7 @@ public class UIObjectMatchRoundScoreBoard : MonoBehaviour
 		scriptScoreEff.Init(OnScoreEffEnd);
 		for (int i = 0; i < scores.Length; i++)
 		{
-			scores[i].SetPlayState(is_play: false);
+			scores[i].SetPlayState(is_extended_mode: false);
 		}
 	}
 
@@ -161,7 +161,7 @@ public class UIObjectMatchRoundScoreBoard : MonoBehaviour
 		{
 			for (int i = 0; i < scores.Length; i++)
 			{
-				scores[i].SetPlayState(is_play: true);
+				scores[i].SetPlayState(is_extended_mode: true);
 			}
 		}
 	}

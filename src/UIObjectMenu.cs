@@ -152,7 +152,7 @@ public class UIObjectMenu : MonoBehaviour
 		{
 			m_activatedState = type;
 			PanelEquipment panel2 = Singleton<PopupUI>.Instance.GetPanel<PanelEquipment>("PanelEquipment");
-			UIPopupPanelManager.PlayPopup(panel2, is_show: true);
+			UIPopupPanelManager.PlayPopup(panel2, hide_prev: true);
 			panel2.SetItemDetailData();
 			break;
 		}
@@ -167,7 +167,7 @@ public class UIObjectMenu : MonoBehaviour
 		{
 			m_activatedState = type;
 			PanelPopupMailBox panel3 = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMailBox>("PanelPopupMailBox");
-			UIPopupPanelManager.PlayPopup(panel3, is_show: true);
+			UIPopupPanelManager.PlayPopup(panel3, hide_prev: true);
 			break;
 		}
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Profile block that adds a level label and a win/loss line for the currently selected PvP stage's

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MIMEDOR.Client.Lobby.UI;
 
 /// <summary>
 /// Profile block showing level and, only for users with a Facebook ID, the session ID.

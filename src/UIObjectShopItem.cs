@@ -167,7 +167,7 @@ public class UIObjectShopItem : MonoBehaviour
 			if( _item.DurablePoint + _data.Amount > m_targetData.MaxAmount )
 			{
 				var _panel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupMessage>( "PanelPopupMessage" );
-				_panel.SetData( CommonDefines.MessageType.OK, string.Format( I2.Loc.LocalizationManager.GetTermTranslation("Noti_ItemMaxOut"), m_targetData.MaxAmount ), null );
+				_panel.SetData( CommonDefines.MessageType.OK, string.Format( I2.Loc.LocalizationManager.GetTermTranslation("Noti_ItemMaxOut"), m_targetData.MaxAmount ), (Callback)null );
 				
 				UIPopupPanelManager.PlayPopup( _panel );
 

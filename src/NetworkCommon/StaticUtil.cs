@@ -68,7 +68,7 @@ public static class StaticUtil
     // math, utility -------------------------------------------------------------
     #region MathUtil
 
-    public static TimeSpan StringToTimeSpan(string str)
+    public static TimeSpan StringToTimeSpan(this string str)
     {
         // Lowercases the text and adds a space after each unit letter, so "1d2h" splits into "1d"
         // and "2h" and each part is summed. Example: "1d2h" gives 26 hours.
