@@ -213,7 +213,7 @@ public class PanelSagaSelect : UIPopupPanelAttach
                 }
                 else
                 {
-                    texMyPic.mainTexture = MonoSingleton<ResourceManager>.Instance.GetDefaultProfileImg(UserManager.Instance.LocalUser.playerData.NickName);
+                    texMyPic.mainTexture = MonoSingleton<ResourceManager>.Instance.GetDefaultProfileImg(UserManager.Instance.LocalUser.playerData.NickName, false);
                     
                     if (string.IsNullOrEmpty(UserManager.Instance.LocalUser.playerData.FBUserID) == false)
                     {
@@ -863,16 +863,16 @@ public class PanelSagaSelect : UIPopupPanelAttach
     }
     
     #region network
-    [ProtocolMethod(RmiName.PurchaseItems, eMethodSequence.Fourth)]
+    [ProtocolMethod(GS2CProtocol.PurchaseItemResult, eMethodSequence.Fourth)]
     void OnPurchaseItemResult(Pack_PurchaseItems packet)
     {
-	    if( packet.errCode == ErrorInfo.Code.NONE )
+	    if( packet.errCode == ErrCode.None )
         {
             GetAttachedScript<UIObjectProfile>("ItemBarMain").SetData( UserManager.Instance.LocalUser );
         }
     }
 
-    [ProtocolMethod(RmiName.RewardGiftInfos, eMethodSequence.Second)]
+    [ProtocolMethod(GS2CProtocol.GiftInfos, eMethodSequence.Second)]
     void OnRewardGiftInfos(Pack_Gift packet)
     {
         GetAttachedScript<UIObjectMenu>("ItemBarBottom").SetGiftboxBadge();
