@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using I2.Loc;
 using Nettention.Proud;
 using NetworkCommon;
 using TableHeader;
