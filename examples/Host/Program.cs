@@ -1,0 +1,94 @@
+// The host program: registers the scenes, loads PreSplash and runs the engine stand-in's frame loop,
+// standing in for the device's screen and touch with typed commands, one a line:
+//   click <name or path>          a tap on that object
+//   drag <x> <y> <dx> <dy> [n]    a touch on the shoot area at (x, y) moved by (dx, dy) over n frames, then released
+//   show                          the panels shown, with their labels' texts
+//   wait <frames | name>          let frames pass (or until an object of that name is shown)
+//   quit
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    const int WaitLimit = 30 * 120;
+
+    public static int Main(string[] args)
+    {
+        HostScenes.Register();
+        EngineHost.RealTime = true;
+        EngineHost.RewriteUrl = url => "http://127.0.0.1:9/" + url.Substring(url.IndexOf("//") + 2);
+        SceneManager.LoadScene("PreSplash");
+
+        var lines = new BlockingCollection<string>();
+        new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+        while (!EngineHost.QuitRequested)
+        {
+            EngineHost.Frame();
+            if (!lines.TryTake(out string line)) { if (lines.IsCompleted) break; continue; }
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            if (words[0] == "quit") break;
+            try { Console.WriteLine(Command(words)); }
+            catch (Exception e) { Console.WriteLine("> " + e.Message); }
+        }
+        EngineHost.Quit();
+        return 0;
+    }
+
+    public static string Command(string[] words)
+    {
+        string arg = string.Join(" ", words.Skip(1));
+        switch (words[0])
+        {
+            case "click":
+                GameObject go = Find(arg) ?? throw new ArgumentException("no object shown is named " + arg);
+                UICamera.Click(go);
+                return "> clicked " + Path(go.transform);
+            case "drag":
+                float[] v = words.Skip(1).Select(float.Parse).ToArray();
+                Drag(new Vector2(v[0], v[1]), new Vector2(v[2], v[3]), v.Length > 4 ? (int)v[4] : 10);
+                return "> dragged";
+            case "show":
+                return Show();
+            case "wait":
+                if (int.TryParse(arg, out int frames)) EngineHost.Run(frames);
+                else if (!EngineHost.RunUntil(() => Find(arg) != null, WaitLimit)) return "> " + arg + " is not shown";
+                return "> waited";
+        }
+        return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] | show | wait <frames or name> | quit";
+    }
+
+    // A shown object by name, or by a path whose last names match (e.g. "PanelModeSelect/btnRanking").
+    public static GameObject Find(string nameOrPath) =>
+        UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy)
+            .FirstOrDefault(t => ("/" + Path(t)).EndsWith("/" + nameOrPath.TrimStart('/')))?.gameObject;
+
+    // A touch on the shoot area (the in-game common panel): pressed there, moved over frames, released.
+    public static void Drag(Vector2 from, Vector2 by, int frames)
+    {
+        GameObject area = Find("IngameCommon");
+        UICamera.Press(area, true);
+        EngineHost.InjectTouch(new Touch { position = from, phase = TouchPhase.Began });
+        EngineHost.Frame();
+        for (int i = 1; i <= frames; i++)
+        {
+            EngineHost.InjectTouch(new Touch { position = from + by * ((float)i / frames), phase = TouchPhase.Moved });
+            EngineHost.Frame();
+        }
+        EngineHost.InjectTouch(new Touch { position = from + by, phase = TouchPhase.Ended });
+        UICamera.Press(area, false);
+        EngineHost.Frame();
+    }
+
+    // The panels shown (topmost last) and the texts of their labels shown.
+    public static string Show() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UIPopupPanel>()
+        .Where(p => p.gameObject.activeInHierarchy)
+        .Select(p => "[" + p.name + "]" + string.Concat(p.GetComponentsInChildren<UILabel>()
+            .Where(l => l.text != "").Select(l => "\n  " + Path(l.transform).Substring(Path(p.transform).Length + 1) + ": " + l.text))));
+
+    static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+}
