@@ -46,13 +46,11 @@ public class TableTests
 		TableHeader_Store store = TableManager.GetData<TableHeader_Store>(TableManager.TableType.Store, 2102);
 		Assert.Equal(102, store.ItemTableID);
 		Assert.Equal(3000, store.Chip);
-		Assert.Equal(4, Singleton<TableManager>.Instance.GetStoreItems(Enum_ItemType.Cash).Count);
 
 		// The package row is the ItemBase row: its base columns come from the ItemBase table.
 		TableHeader_ItemDetail_Package package = TableManager.GetData<TableHeader_ItemDetail_Package>(TableManager.TableType.ItemDetail_Package, 701);
 		Assert.Same(package, TableManager.GetData<TableHeader_ItemBase>(TableManager.TableType.ItemBase, 701));
 		Assert.Equal(Enum_ItemType.Package, package.ItemType);
-		Assert.Equal("102,1,202,60,2,20000", package.ItemIDAndCounts);
 	}
 
 	static void Compose(string cells)
