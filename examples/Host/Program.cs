@@ -2,7 +2,7 @@
 // standing in for the device's screen and touch with typed commands, one a line:
 //   click <name or path>          a tap on that object
 //   drag <x> <y> <dx> <dy> [n]    a touch on the shoot area at (x, y) moved by (dx, dy) over n frames, then released
-//   show                          the panels shown, with their labels' texts
+//   show                          the panels shown, with their labels' texts and their buttons
 //   wait <frames | name>          let frames pass (or until an object of that name is shown)
 //   quit
 using System;
@@ -86,9 +86,10 @@ public static class Program
 
     // The panels shown (topmost last) and the texts of their labels shown.
     public static string Show() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UIPopupPanel>()
-        .Where(p => p.gameObject.activeInHierarchy)
+        .Where(p => p.gameObject.activeInHierarchy && p.GetComponent<UIPanel>()?.alpha != 0f).OrderBy(p => p.GetComponent<UIPanel>()?.depth)
         .Select(p => "[" + p.name + "]" + string.Concat(p.GetComponentsInChildren<UILabel>()
-            .Where(l => l.text != "").Select(l => "\n  " + Path(l.transform).Substring(Path(p.transform).Length + 1) + ": " + l.text))));
+            .Where(l => l.text != "").Select(l => "\n  " + Path(l.transform).Substring(Path(p.transform).Length + 1) + ": " + l.text))
+        + "\n  buttons: " + string.Join(", ", p.GetComponentsInChildren<UIEventListener>().Where(b => b.onClick != null).Select(b => b.name))));
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 }
