@@ -259,6 +259,8 @@ public class ShooterManager : VolatileMonoSingleton<ShooterManager>
         // The model may come in before GetArrow returns, so the callback names the arrow too.
         ArrowObject made = arrows.GetArrow(item.TableID, false, false, (arrow) =>
         {
+            // The model may come in inside Load, before Load shows the arrow; a flying arrow is shown.
+            arrow.gameObject.SetActive(true);
             player.FiredArrow = arrow;
             Shooter shooter = GetShooter(player);
             if (shooter != null)

@@ -1,7 +1,8 @@
 // The host program: registers the scenes, loads PreSplash and runs the engine stand-in's frame loop,
 // standing in for the device's screen and touch with typed commands, one a line:
 //   click <name or path>          a tap on that object
-//   drag <x> <y> <dx> <dy> [n]    a touch on the shoot area at (x, y) moved by (dx, dy) over n frames, then released
+//   drag <x> <y> <dx> <dy> [n] [onto]   a touch on the shoot area at (x, y) moved by (dx, dy) over n
+//                                 frames (the last onto that object), then released
 //   show                          the panels shown, with their labels' texts and their buttons
 //   wait <frames | name>          let frames pass (or until an object of that name is shown)
 //   quit
@@ -18,11 +19,8 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        HostScenes.Register();
         EngineHost.RealTime = true;
-        EngineHost.RewriteUrl = url => "http://127.0.0.1:9/" + url.Substring(url.IndexOf("//") + 2);
-        SceneManager.LoadScene("PreSplash");
-
+        Boot(url => "http://127.0.0.1:9/" + url.Substring(url.IndexOf("//") + 2));
         var lines = new BlockingCollection<string>();
         new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
         while (!EngineHost.QuitRequested)
@@ -39,6 +37,16 @@ public static class Program
         return 0;
     }
 
+    // The device's start: the scenes registered, the data kept beside the program, the server's
+    // URLs pointed at this machine, and the first scene loaded.
+    public static void Boot(Func<string, string> rewriteUrl)
+    {
+        HostScenes.Register();
+        EngineHost.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "device");
+        EngineHost.RewriteUrl = rewriteUrl;
+        SceneManager.LoadScene("PreSplash");
+    }
+
     public static string Command(string[] words)
     {
         string arg = string.Join(" ", words.Skip(1));
@@ -49,8 +57,9 @@ public static class Program
                 UICamera.Click(go);
                 return "> clicked " + Path(go.transform);
             case "drag":
-                float[] v = words.Skip(1).Select(float.Parse).ToArray();
-                Drag(new Vector2(v[0], v[1]), new Vector2(v[2], v[3]), v.Length > 4 ? (int)v[4] : 10);
+                float[] v = words.Skip(1).TakeWhile(w => float.TryParse(w, out _)).Select(float.Parse).ToArray();
+                GameObject onto = words.Length > v.Length + 1 ? Find(words[^1]) ?? throw new ArgumentException("no object shown is named " + words[^1]) : null;
+                Drag(new Vector2(v[0], v[1]), new Vector2(v[2], v[3]), v.Length > 4 ? (int)v[4] : 10, onto);
                 return "> dragged";
             case "show":
                 return Show();
@@ -59,7 +68,7 @@ public static class Program
                 else if (!EngineHost.RunUntil(() => Find(arg) != null, WaitLimit)) return "> " + arg + " is not shown";
                 return "> waited";
         }
-        return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] | show | wait <frames or name> | quit";
+        return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] [onto] | show | wait <frames or name> | quit";
     }
 
     // A shown object by name, or by a path whose last names match (e.g. "PanelModeSelect/btnRanking").
@@ -67,8 +76,9 @@ public static class Program
         UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy)
             .FirstOrDefault(t => ("/" + Path(t)).EndsWith("/" + nameOrPath.TrimStart('/')))?.gameObject;
 
-    // A touch on the shoot area (the in-game common panel): pressed there, moved over frames, released.
-    public static void Drag(Vector2 from, Vector2 by, int frames)
+    // A touch on the shoot area (the in-game common panel): pressed there, moved over frames (at
+    // the last onto the given object, if any), released.
+    public static void Drag(Vector2 from, Vector2 by, int frames, GameObject onto = null)
     {
         GameObject area = Find("IngameCommon");
         UICamera.Press(area, true);
@@ -77,6 +87,7 @@ public static class Program
         for (int i = 1; i <= frames; i++)
         {
             EngineHost.InjectTouch(new Touch { position = from + by * ((float)i / frames), phase = TouchPhase.Moved });
+            UICamera.Drag(by / frames, i == frames ? onto : null);
             EngineHost.Frame();
         }
         EngineHost.InjectTouch(new Touch { position = from + by, phase = TouchPhase.Ended });

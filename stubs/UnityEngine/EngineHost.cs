@@ -315,7 +315,7 @@ namespace UnityEngine
         internal static bool UnloadScene(string name)
         {
             if (!loadedScenes.Remove(name)) return false;
-            foreach (GameObject go in Roots()) if (go.sceneName == name) Object.Destroy(go);
+            foreach (GameObject go in Roots()) if (go.sceneName == name) DestroyNow(go);
             if (activeScene == name) activeScene = loadedScenes.FirstOrDefault() ?? "";
             return true;
         }

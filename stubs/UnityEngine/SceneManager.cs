@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        // Destroys the objects built in that scene (at the end of the frame).
+        // Destroys the objects built in that scene at once, as the synchronous UnloadScene does.
         public static bool UnloadScene(string sceneName) => EngineHost.UnloadScene(sceneName);
     }
 }

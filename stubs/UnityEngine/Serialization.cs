@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     internal static class Serialization
     {
-        const int MaxComponentDepth = 3, MaxNesting = 7;
+        const int MaxComponentDepth = 6, MaxNesting = 7;
         static int componentDepth;
         static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
 
