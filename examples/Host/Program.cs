@@ -99,8 +99,10 @@ public static class Program
     public static string Show() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UIPopupPanel>()
         .Where(p => p.gameObject.activeInHierarchy && p.GetComponent<UIPanel>()?.alpha != 0f).OrderBy(p => p.GetComponent<UIPanel>()?.depth)
         .Select(p => "[" + p.name + "]" + string.Concat(p.GetComponentsInChildren<UILabel>()
-            .Where(l => l.text != "").Select(l => "\n  " + Path(l.transform).Substring(Path(p.transform).Length + 1) + ": " + l.text))
-        + "\n  buttons: " + string.Join(", ", p.GetComponentsInChildren<UIEventListener>().Where(b => b.onClick != null).Select(b => b.name))));
+            .Where(l => l.text != "").Select(l => "\n  " + Within(p, l) + ": " + l.text))
+        + "\n  buttons: " + string.Join(", ", p.GetComponentsInChildren<UIEventListener>().Where(b => b.onClick != null).Select(b => Within(p, b)))));
+
+    static string Within(Component panel, Component c) => c.transform == panel.transform ? c.name : Path(c.transform).Substring(Path(panel.transform).Length + 1);
 
     static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 }
