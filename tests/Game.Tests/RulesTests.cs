@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using NetworkCommon;
+using TableHeader;
+using Xunit;
+
+/// <summary>
+/// The match rules as InGameManager plays them: PlayRule.GetPlayRule for the mode, SetGameEnv with
+/// the mode's IngameData, and each arrow played in InGameManager's order.
+/// </summary>
+public class RulesTests
+{
+	/// <summary>
+	/// The shipped table archive, loaded as the program loads it.
+	/// </summary>
+	public static void LoadTables()
+	{
+		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!Directory.Exists(Path.Combine(dir.FullName, "src", "StreamingAssets")))
+			dir = dir.Parent;
+		string src = Path.Combine(dir.FullName, "src");
+		string revision = File.ReadAllLines(Path.Combine(src, "Resources", "attached.txt"))[0].Split(',')[0];
+		Singleton<TableManager>.Instance.Clear();
+		Singleton<TableManager>.Instance.LoadTables(File.ReadAllBytes(Path.Combine(src, "StreamingAssets", revision + Encryption.FILE_EXTENTION)));
+	}
+
+	/// <summary>
+	/// A player as the server sends it: its session id and team.
+	/// </summary>
+	public static Player NewPlayer(long session_id, int team)
+	{
+		Player player = new Player { TeamIndex = team };
+		typeof(Player).GetField("_sessionID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, session_id);
+		return player;
+	}
+
+	static PlayRule Start(IngameData data, int field_id, params Player[] players)
+	{
+		PlayRule rule = PlayRule.GetPlayRule(data.rule_type);
+		rule.SetGameEnv(data, TableManager.GetData<TableHeader_FieldData>(TableManager.TableType.FieldData, field_id), new List<Player>(players), 0, 20);
+		return rule;
+	}
+
+	/// <summary>
+	/// A round start: RoundStart, then ChangePlayer.
+	/// </summary>
+	static void StartRound(PlayRule rule)
+	{
+		rule.UpdateSetIndex();
+		rule.ResetData();
+		rule.UpdateTurnIndex();
+	}
+
+	/// <summary>
+	/// One offline arrow of the turn player: what follows it is worked out when it is shot
+	/// (GetHitSyncFromShootData), then it is counted (OnMakeArrowEvent), scored (OnHitScoreEvent)
+	/// and its shot ended (ShootEnd, and ChangePlayer on a team change).
+	/// </summary>
+	static PlayRule.PlayStep Shoot(PlayRule rule, int score)
+	{
+		Player player = rule.GetTurnPlayer();
+		rule.SetNextInfo(new Pack_HitSync { turnIndex = (sbyte)rule.CalcNextTeamIndex(), setCount = rule.CalcNextSetIndex(false), arrowCount = rule.CalcNextShotCount() });
+		rule.NextArrow(player);
+		rule.AddRecord(player, score);
+		PlayRule.PlayStep step = rule.ProcessShotEnd(player, false, false);
+		if (step == PlayRule.PlayStep.ChangeTeam)
+			rule.UpdateTurnIndex();
+		return step;
+	}
+
+	/// <summary>
+	/// One set of the set match: each arrow of a scores a_score, each of b b_score; the set points
+	/// are given as OnRoundEnd gives them (a tie names the first-turn player).
+	/// </summary>
+	static bool PlaySet(PlayRule rule, Player a, Player b, int a_score, int b_score)
+	{
+		StartRound(rule);
+		byte set = rule.GetRoundData().set_count;
+		while (Shoot(rule, (rule.GetTurnPlayer() == a) ? a_score : b_score) != PlayRule.PlayStep.ChangeSet) { }
+		Player winner = rule.GetRoundWinner(set);
+		bool extend = rule.IsExtend();
+		rule.UpdateRoundScores(winner ?? a, (winner == b) ? a : b, winner == null);
+		return extend;
+	}
+
+	[Fact]
+	public void SetMatch_SetsGoToTheHigherSetScore_TieAfterLastSetGoesToShootOff()
+	{
+		LoadTables();
+		Singleton<GlobalData>.Instance.selected_pvp_id = 1;
+		Player a = NewPlayer(1, 0), b = NewPlayer(2, 1);
+		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 1)), 11, a, b);
+
+		Assert.False(PlaySet(rule, a, b, 10, 9));
+		Assert.Equal(30, a.GetScore(0));
+		Assert.Equal(27, b.GetScore(0));
+		Assert.Equal(2, a.GetTotalScore());
+		Assert.False(PlaySet(rule, a, b, 8, 10));
+		Assert.False(PlaySet(rule, a, b, 9, 9));
+		Assert.False(PlaySet(rule, a, b, 7, 7));
+		Assert.Equal(new[] { 4, 4 }, new[] { a.GetTotalScore(), b.GetTotalScore() });
+
+		// The fifth and last set ties the match at 5 set points, short of the end score of 6.
+		Assert.True(PlaySet(rule, a, b, 10, 10));
+		Assert.False(rule.IsGameEnd(false));
+
+		// The shoot-off: one arrow each, the higher wins the match by one point.
+		Assert.False(PlaySet(rule, a, b, 10, 8));
+		Assert.True(rule.IsExtended());
+		Assert.Equal(1, a.GetFireCount());
+		Assert.Equal(new[] { 6, 5 }, new[] { a.GetTotalScore(), b.GetTotalScore() });
+		Assert.True(rule.IsGameEnd(false));
+		Assert.Same(a, rule.GetWinner(a));
+	}
+
+	[Fact]
+	public void Bingo_HitNumbersCompleteLines_AndALineShortOfOneNamesIt()
+	{
+		LoadTables();
+		Singleton<GlobalData>.Instance.selected_pvp_id = 4;
+		Player a = NewPlayer(1, 0), b = NewPlayer(2, 1);
+		// The server's card, row by row.
+		List<short> card = new List<short>();
+		for (short n = 1; n <= 16; ++n)
+			card.Add(n);
+		a.AddRandomData(card);
+		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 4)), 21, a, b);
+
+		foreach (int number in new[] { 1, 2, 3, 4, 6, 11, 16, 5, 9 })
+			rule.AddRecord(a, number);
+		rule.AddRecord(b, 1);
+
+		Assert.Equal(2, RulesBingo.GetBingoCount(a));
+		Assert.Equal((int)(RulesBingo.BingoCompleteType.Row1 | RulesBingo.BingoCompleteType.Diagonal_2), a.GetTotalScore());
+		Assert.Equal(13, RulesBingo.GetEmptyScore(RulesBingo.BingoCompleteType.Column1, a));
+		Assert.Equal(0, RulesBingo.GetEmptyScore(RulesBingo.BingoCompleteType.Row2, a));
+		Assert.Equal(0, RulesBingo.GetEmptyScore(RulesBingo.BingoCompleteType.Row1, a));
+		Assert.Same(a, rule.GetWinner(a));
+	}
+
+	[Fact]
+	public void Rush_BothShootOnUntilTheRoundTimeRunsOut()
+	{
+		LoadTables();
+		Singleton<GlobalData>.Instance.selected_pvp_id = 5;
+		Player local = Singleton<UserManager>.Instance.LocalUser.playerData;
+		Player rival = NewPlayer(local.SessionID + 1, 1);
+		local.ClearPlayInfos();
+		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 5)), 31, local, rival);
+		StartRound(rule);
+
+		Assert.Equal(2, rule.GetPlayablePlayer().Count);
+		for (int i = 0; i < 5; ++i)
+			Assert.Equal(PlayRule.PlayStep.NextShot, Shoot(rule, 10));
+		rule.NextArrow(rival);
+		rule.AddRecord(rival, 9);
+
+		Assert.Equal(PlayRule.PlayStep.ChangeSet, rule.ProcessShotEnd(local, true, false));
+		Assert.True(rule.IsGameEnd(false));
+		Assert.Same(local, rule.GetWinner(local));
+	}
+
+	[Fact]
+	public void Challenge_ReachingTheGoalClearsTheStageAtOnce()
+	{
+		LoadTables();
+		// Challenge 1: ten arrows for a goal of 50.
+		Singleton<GlobalData>.Instance.selected_stage_index = 1;
+		Player player = NewPlayer(1, 0);
+		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_ChallengeData>(TableManager.TableType.ChallengeData, 1)), 101, player);
+		StartRound(rule);
+
+		for (int i = 0; i < 4; ++i)
+			Assert.Equal(PlayRule.PlayStep.NextShot, Shoot(rule, 10));
+		Assert.Equal(PlayRule.PlayStep.ChangeSet, Shoot(rule, 10));
+
+		Assert.True(rule.IsGameEnd(false));
+		Assert.Same(player, rule.GetWinner(player));
+		Assert.Equal(CommonDefines.ScoreGrade.Gold, rule.GetResultScoreState());
+		Assert.False(rule.IsLastItem());
+	}
+
+	[Fact]
+	public void Challenge_LastArrowShortOfTheGoal_OffersTheLastItemAndItsArrowsPlayOn()
+	{
+		LoadTables();
+		Singleton<GlobalData>.Instance.selected_stage_index = 1;
+		Player player = NewPlayer(1, 0);
+		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_ChallengeData>(TableManager.TableType.ChallengeData, 1)), 101, player);
+		StartRound(rule);
+
+		for (int i = 0; i < 9; ++i)
+			Assert.Equal(PlayRule.PlayStep.NextShot, Shoot(rule, 4));
+		Assert.Equal(PlayRule.PlayStep.ChangeSet, Shoot(rule, 4));
+		Assert.True(rule.IsGameEnd(false));
+		Assert.Null(rule.GetWinner(player));
+		Assert.True(rule.IsLastItem());
+
+		// The continue (OnCallbackContinueGame) gives three more arrows in the same set.
+		rule.UpdateEnvData(3);
+		StartRound(rule);
+		Assert.False(rule.IsGameEnd(false));
+		Assert.Equal(PlayRule.PlayStep.NextShot, Shoot(rule, 4));
+		Assert.Equal(PlayRule.PlayStep.ChangeSet, Shoot(rule, 10));
+		Assert.Equal(CommonDefines.ScoreGrade.Gold, rule.GetResultScoreState());
+	}
+}
