@@ -244,33 +244,27 @@ public class ShooterManager : VolatileMonoSingleton<ShooterManager>
 
     #region Arrows
     /// <summary>
-    /// Takes an arrow of the shooter's equipment from the pool; once its model is in, the callback
-    /// gets the game time, the shot and the shooter.
+    /// Takes an arrow of the shooter's equipment from the pool; the callback then gets the game
+    /// time, the shot and the shooter. The model (or its default) comes in before GetArrow
+    /// returns, but the arrow is active only after, so the callback waits for it.
     /// </summary>
     public void MakeArrow(Action<float, ShootData, Player> callback, KeyValuePair<Player, ShootData> data)
     {
         Player player = data.Key;
         GameItem item = player.GetEquipGameItem(Enum_EquipType.Arrow);
         ArrowManager arrows = VolatileMonoSingleton<ArrowManager>.Instance_noneCreate;
-        if (item == null || arrows == null)
+        ArrowObject arrow = (item == null || arrows == null) ? null : arrows.GetArrow(item.TableID, false);
+        if (arrow == null)
         {
             return;
         }
-        // The model may come in before GetArrow returns, so the callback names the arrow too.
-        ArrowObject made = arrows.GetArrow(item.TableID, false, false, (arrow) =>
+        player.FiredArrow = arrow;
+        Shooter shooter = GetShooter(player);
+        if (shooter != null)
         {
-            player.FiredArrow = arrow;
-            Shooter shooter = GetShooter(player);
-            if (shooter != null)
-            {
-                shooter.SetArrowLength(arrow.Length);
-            }
-            Utility.SafeInvoke(callback, MonoSingleton<Timer>.Instance.GetGameTime(), data.Value, player);
-        });
-        if (made != null)
-        {
-            player.FiredArrow = made;
+            shooter.SetArrowLength(arrow.Length);
         }
+        Utility.SafeInvoke(callback, MonoSingleton<Timer>.Instance.GetGameTime(), data.Value, player);
     }
 
     /// <summary>
