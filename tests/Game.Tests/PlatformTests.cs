@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using NetworkCommon;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The platform services as the game uses them: billing through InAppManager with the unpaid store,
+/// and the local pushes LocalPushManager sets when the game is paused.
+/// </summary>
+public class PlatformTests
+{
+	// The shipped table archive, the revision Resources/attached names.
+	internal static void LoadTables()
+	{
+		Singleton<TableManager>.Instance.Clear();
+		string revision = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "attached.txt"))[0].Split(',')[0];
+		Singleton<TableManager>.Instance.LoadTables(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", revision + Encryption.FILE_EXTENTION));
+	}
+
+	[Fact]
+	public void InAppManager_AtStart_ReportsEmptyInventory()
+	{
+		EngineHost.Reset();
+		LoadTables();
+		GoogleIAB.SetPurchasesForTests();
+		bool? checkedInventory = null;
+		int purchaseEvents = 0;
+		InAppManager.CheckInventoryCompleteEvent onCheck = result => checkedInventory = result;
+		InAppManager.PurchaseCompleteEvent onPurchase = (result, data, error, canceled) => purchaseEvents++;
+		InAppManager.ConsumeCompleteEvent onConsume = id => purchaseEvents++;
+		InAppManager.OnCheckInventoryCompleteEvent += onCheck;
+		InAppManager.OnPurchaseCompleteEvent += onPurchase;
+		InAppManager.OnConsumeCompleteEvent += onConsume;
+		try
+		{
+			// As InitScene's CheckInApps: the store table's product ids.
+			string[] products = Singleton<TableManager>.Instance.GetInAppItems().Select(store => store.ProductID).ToArray();
+			Assert.Contains("archery.cash.100", products);
+			InAppManager.Instance.Clear();
+			InAppManager.Instance.Init(products);
+
+			Assert.True(EngineHost.RunUntil(() => checkedInventory != null, 10));
+			EngineHost.Run(3);
+			Assert.True(checkedInventory);
+			Assert.True(InAppManager.Instance.IsAvailable);
+			// Nothing to hand to the server: ProcessInAppItems goes straight on to End.
+			Assert.Empty(InAppManager.Instance.GetPurchasedList());
+			Assert.Equal(0, purchaseEvents);
+		}
+		finally
+		{
+			InAppManager.OnCheckInventoryCompleteEvent -= onCheck;
+			InAppManager.OnPurchaseCompleteEvent -= onPurchase;
+			InAppManager.OnConsumeCompleteEvent -= onConsume;
+		}
+	}
+
+	[Fact]
+	public void InAppManager_Purchase_EndsInFailurePopup()
+	{
+		EngineHost.Reset();
+		LoadTables();
+		GoogleIAB.SetPurchasesForTests();
+		Singleton<PopupUI>.Instance.Clear();
+		PanelPopupMessage message = UITests.MessagePanel(UITests.UIRoot(), "PanelPopupMessage");
+		// The purchase results reach the game through the network frame, as after InitScene's Connect.
+		Singleton<GameObjectNetworkFrame>.Instance.Init();
+
+		InAppManager.Instance.PurchaseItem("archery.cash.100", string.Empty, "lobby");
+		Assert.Equal("archery.cash.100", InAppManager.Instance.ActivatedProductID);
+
+		Assert.True(EngineHost.RunUntil(() => message.IsIn, 10));
+		Assert.Null(InAppManager.Instance.ActivatedProductID);
+		Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_PurchaseError"), UITests.Field<UILabel>(message, "labelTitleNoneMessage").text);
+	}
+
+	[Fact]
+	public void InAppManager_PaidPurchase_IsVerifiedByTheServer_ThenConsumed()
+	{
+		EngineHost.Reset();
+		LoadTables();
+		GoogleIAB.SetPurchasesForTests("archery.cash.100");
+		string consumed = null;
+		InAppManager.ConsumeCompleteEvent onConsume = id => consumed = id;
+		InAppManager.OnConsumeCompleteEvent += onConsume;
+		try
+		{
+			using var server = new UITests.Server();
+			Singleton<GameObjectNetworkFrame>.Instance.Init();
+			Singleton<GameObjectNetworkFrame>.Instance.Listener.AddListener();
+
+			InAppManager.Instance.PurchaseItem("archery.cash.100", string.Empty, "lobby");
+			var request = server.Receive<Pack_Purchase>(C2GSProtocol.PurchaseItem);
+			Assert.Equal(1001, request.shopId);
+			Assert.Contains("archery.cash.100", request.receipt);
+			server.Send(GS2CProtocol.PurchaseItemResult, new Pack_PurchaseItems { shopID = 1001, clientKey = request.clientKey });
+
+			Assert.True(server.Wait(() => consumed != null));
+			Assert.Equal("archery.cash.100", consumed);
+			Assert.Null(InAppManager.Instance.ActivatedProductID);
+		}
+		finally
+		{
+			InAppManager.OnConsumeCompleteEvent -= onConsume;
+			GoogleIAB.SetPurchasesForTests();
+		}
+	}
+
+	[Fact]
+	public void LocalPushManager_OnPause_SchedulesTheSagaHeartsPush()
+	{
+		EngineHost.Reset();
+		LoadTables();
+		Singleton<UserManager>.Instance.ClearAll();
+		// A saga with one heart of five, the last one refilled now: four more at 20 minutes each.
+		Singleton<GlobalData>.Instance.SaveSagaDataInLocal(new JSONSaga { stamina = 1, recovertime = DateTime.UtcNow.Ticks });
+		new GameObject("LocalPushManager").AddComponent<LocalPushManager>();
+		TextWriter console = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			EngineHost.Pause(true);
+		}
+		finally
+		{
+			Console.SetOut(console);
+			PlayerPrefs.DeleteKey("SagaData");
+		}
+
+		Assert.DoesNotContain("Exception", log.ToString());
+		string[] calls = log.ToString().Split('\n').Where(line => line.StartsWith("Android: ")).ToArray();
+		Assert.StartsWith("Android: CancelNotification(", calls[0]);
+		// The tickets have no refill time from the server, so theirs is past and not set; no free
+		// chips or roulette spin is pending.
+		string push = Assert.Single(calls.Skip(1));
+		string[] args = push.Split(", ");
+		Assert.StartsWith("Android: LocalNotification(", args[0]);
+		Assert.InRange(int.Parse(args[1]), 4 * 20 * 60 - 5, 4 * 20 * 60);
+		Assert.Equal("Archeryking", args[2]);
+		Assert.Equal("Your saga hearts are full. Go on with the saga!", args[3]);
+		Assert.Equal("2)", args[4].TrimEnd());
+	}
+}
