@@ -62,9 +62,8 @@ public class PlatformTests
 	public void InAppManager_Purchase_EndsInFailurePopup()
 	{
 		EngineHost.Reset();
-		LoadTables();
 		GoogleIAB.SetPurchasesForTests();
-		Singleton<PopupUI>.Instance.Clear();
+		I2.Loc.LocalizationManager.CurrentLanguage = "English";
 		PanelPopupMessage message = UITests.MessagePanel(UITests.UIRoot(), "PanelPopupMessage");
 		// The purchase results reach the game through the network frame, as after InitScene's Connect.
 		Singleton<GameObjectNetworkFrame>.Instance.Init();
@@ -74,7 +73,7 @@ public class PlatformTests
 
 		Assert.True(EngineHost.RunUntil(() => message.IsIn, 10));
 		Assert.Null(InAppManager.Instance.ActivatedProductID);
-		Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("MessageBox_PurchaseError"), UITests.Field<UILabel>(message, "labelTitleNoneMessage").text);
+		Assert.Equal("The purchase failed.", UITests.Field<UILabel>(message, "labelTitleNoneMessage").text);
 	}
 
 	[Fact]
@@ -110,12 +109,29 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void LocalPushManager_OnPause_SchedulesTheSagaHeartsPush()
+	public void LocalPushManager_OnPause_SchedulesThePushesItsTableNames()
 	{
 		EngineHost.Reset();
 		LoadTables();
 		Singleton<UserManager>.Instance.ClearAll();
-		// A saga with one heart of five, the last one refilled now: four more at 20 minutes each.
+		I2.Loc.LocalizationManager.CurrentLanguage = "English";
+		using var server = new UITests.Server();
+		Singleton<GameObjectNetworkFrame>.Instance.Init();
+		Singleton<GameObjectNetworkFrame>.Instance.Listener.AddListener();
+		// Free chips (reward center row 1, every 4 hours) and the free roulette spin (row 2, daily),
+		// both collected now.
+		DateTime now = Singleton<GlobalData>.Instance.GetServerTime();
+		var rewards = new Pack_PeriodRewardItem();
+		foreach (int row in new[] { 1, 2 })
+		{
+			var item = new PeriodRewardItem();
+			UITests.Set(item, "_tableID", row);
+			item.SetLastUpdatedTime(now);
+			rewards.list.Add(item);
+		}
+		server.Send(GS2CProtocol.PeriodRewardItemList, rewards);
+		Assert.True(server.Wait(() => Singleton<GameObjectNetworkFrame>.Instance.GetPeriodRewards.Count(item => item.LastUpdatedTime == now) == 2));
+		// A saga with one heart of five, refilled now: four more at 20 minutes each.
 		Singleton<GlobalData>.Instance.SaveSagaDataInLocal(new JSONSaga { stamina = 1, recovertime = DateTime.UtcNow.Ticks });
 		new GameObject("LocalPushManager").AddComponent<LocalPushManager>();
 		TextWriter console = Console.Out;
@@ -134,14 +150,11 @@ public class PlatformTests
 		Assert.DoesNotContain("Exception", log.ToString());
 		string[] calls = log.ToString().Split('\n').Where(line => line.StartsWith("Android: ")).ToArray();
 		Assert.StartsWith("Android: CancelNotification(", calls[0]);
-		// The tickets have no refill time from the server, so theirs is past and not set; no free
-		// chips or roulette spin is pending.
-		string push = Assert.Single(calls.Skip(1));
-		string[] args = push.Split(", ");
-		Assert.StartsWith("Android: LocalNotification(", args[0]);
-		Assert.InRange(int.Parse(args[1]), 4 * 20 * 60 - 5, 4 * 20 * 60);
-		Assert.Equal("Archeryking", args[2]);
-		Assert.Equal("Your saga hearts are full. Go on with the saga!", args[3]);
-		Assert.Equal("2)", args[4].TrimEnd());
+		// The tickets have no refill time from the server, so theirs is past and not set.
+		string[][] pushes = calls.Skip(1).Select(line => line.TrimEnd().TrimEnd(')').Split(", ")).ToArray();
+		Assert.All(pushes, push => Assert.Equal("Android: LocalNotification(UnityEngine.AndroidJavaObject", push[0]));
+		Assert.Equal(new[] { "2", "3", "4" }, pushes.Select(push => push[4]));
+		Assert.Equal(new[] { 80, 240, 1440 }, pushes.Select(push => (int)Math.Round(int.Parse(push[1]) / 60.0)));
+		Assert.Equal(new[] { "Your saga hearts are full. Go on with the saga!", "Free chips are waiting for you!", "Your free roulette spin is ready!" }, pushes.Select(push => push[3]));
 	}
 }
