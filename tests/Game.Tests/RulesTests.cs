@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
+using System.Linq;
+using Nettention.Proud;
 using NetworkCommon;
 using TableHeader;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -27,17 +29,11 @@ public class RulesTests
 	}
 
 	/// <summary>
-	/// A player as the server sends it: its session id and team.
+	/// The rule of the mode, set up as InGameManager.Load sets it up (with no match in play).
 	/// </summary>
-	public static Player NewPlayer(long session_id, int team)
-	{
-		Player player = new Player { TeamIndex = team };
-		typeof(Player).GetField("_sessionID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, session_id);
-		return player;
-	}
-
 	static PlayRule Start(IngameData data, int field_id, params Player[] players)
 	{
+		EngineHost.Reset();
 		PlayRule rule = PlayRule.GetPlayRule(data.rule_type);
 		rule.SetGameEnv(data, TableManager.GetData<TableHeader_FieldData>(TableManager.TableType.FieldData, field_id), new List<Player>(players), 0, 20);
 		return rule;
@@ -90,7 +86,7 @@ public class RulesTests
 	{
 		LoadTables();
 		Singleton<GlobalData>.Instance.selected_pvp_id = 1;
-		Player a = NewPlayer(1, 0), b = NewPlayer(2, 1);
+		Player a = new ShootingTests.ServerPlayer(1, 0, 0), b = new ShootingTests.ServerPlayer(2, 1, 0);
 		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 1)), 11, a, b);
 
 		Assert.False(PlaySet(rule, a, b, 10, 9));
@@ -120,7 +116,7 @@ public class RulesTests
 	{
 		LoadTables();
 		Singleton<GlobalData>.Instance.selected_pvp_id = 4;
-		Player a = NewPlayer(1, 0), b = NewPlayer(2, 1);
+		Player a = new ShootingTests.ServerPlayer(1, 0, 0), b = new ShootingTests.ServerPlayer(2, 1, 0);
 		// The server's card, row by row.
 		List<short> card = new List<short>();
 		for (short n = 1; n <= 16; ++n)
@@ -146,7 +142,7 @@ public class RulesTests
 		LoadTables();
 		Singleton<GlobalData>.Instance.selected_pvp_id = 5;
 		Player local = Singleton<UserManager>.Instance.LocalUser.playerData;
-		Player rival = NewPlayer(local.SessionID + 1, 1);
+		Player rival = new ShootingTests.ServerPlayer(local.SessionID + 1, 1, 0);
 		local.ClearPlayInfos();
 		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 5)), 31, local, rival);
 		StartRound(rule);
@@ -168,7 +164,7 @@ public class RulesTests
 		LoadTables();
 		// Challenge 1: ten arrows for a goal of 50.
 		Singleton<GlobalData>.Instance.selected_stage_index = 1;
-		Player player = NewPlayer(1, 0);
+		Player player = new ShootingTests.ServerPlayer(1, 0, 0);
 		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_ChallengeData>(TableManager.TableType.ChallengeData, 1)), 101, player);
 		StartRound(rule);
 
@@ -187,7 +183,7 @@ public class RulesTests
 	{
 		LoadTables();
 		Singleton<GlobalData>.Instance.selected_stage_index = 1;
-		Player player = NewPlayer(1, 0);
+		Player player = new ShootingTests.ServerPlayer(1, 0, 0);
 		PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_ChallengeData>(TableManager.TableType.ChallengeData, 1)), 101, player);
 		StartRound(rule);
 
@@ -205,5 +201,28 @@ public class RulesTests
 		Assert.Equal(PlayRule.PlayStep.NextShot, Shoot(rule, 4));
 		Assert.Equal(PlayRule.PlayStep.ChangeSet, Shoot(rule, 10));
 		Assert.Equal(CommonDefines.ScoreGrade.Gold, rule.GetResultScoreState());
+	}
+
+	[Fact]
+	public void Match_AfterTheTurnPlayersShot_TheTurnGoesToTheTeamTheServerNames()
+	{
+		Player rival = new ShootingTests.ServerPlayer(2, 1, 0);
+		NetServer server;
+		InGameManager game = ShootingTests.StartMatch(rival, out server);
+		Player local = Singleton<UserManager>.Instance.LocalUser.playerData;
+		Assert.True(game.IsTurnPlayer(local.SessionID));
+		ShootData shot = null;
+		Action<long, ShootData> on_shoot = (id, data) => shot = data;
+		EventManager.SetShootEvent(on_shoot);
+
+		Program.Drag(new Vector2(500f, 500f), Vector2.zero, 40);
+		// The server's answer to the hit the client sent, naming the rival's team next.
+		game.SetFireEvent(ShootingTests.HitSync(local, 1, 1, VolatileMonoSingleton<FieldManager>.Instance_noneCreate.GetNetHitInfo(local.TeamIndex, shot.listResults.Single())));
+		Assert.True(EngineHost.RunUntil(() => game.GetState() == InGameManager.GameState.NetSync, 300));
+
+		Assert.True(game.IsTurnPlayer(rival.SessionID));
+		Assert.Equal(10, local.GetScore(0));
+		EventManager.SetShootEvent(on_shoot, false);
+		ShootingTests.EndMatch(game, server);
 	}
 }
