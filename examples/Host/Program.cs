@@ -1,10 +1,11 @@
-// The host program: registers the scenes, loads PreSplash and runs the engine stand-in's frame loop,
-// standing in for the device's screen and touch with typed commands, one a line:
+// The host program: starts the stand-in server in this process, registers the scenes, loads
+// PreSplash and runs the engine stand-in's frame loop at the wall clock's pace, standing in for the
+// device's screen and touch with typed commands, one a line:
 //   click <name or path>          a tap on that object
 //   drag <x> <y> <dx> <dy> [n] [onto]   a touch on the shoot area at (x, y) moved by (dx, dy) over n
 //                                 frames (the last onto that object), then released
 //   show                          the panels shown, with their labels' texts and their buttons
-//   wait <frames | name>          let frames pass (or until an object of that name is shown)
+//   wait <frames | name[|name]>   let frames pass (or until an object of one of those names is shown)
 //   quit
 using System;
 using System.Collections.Concurrent;
@@ -19,8 +20,11 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        var server = new StandInServer.GameServer();
+        server.Start();
         EngineHost.RealTime = true;
-        Boot(url => "http://127.0.0.1:9/" + url.Substring(url.IndexOf("//") + 2));
+        EngineHost.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "device");
+        Boot(StandInServer.GameServer.LocalUrl(server.HttpPort));
         var lines = new BlockingCollection<string>();
         new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
         while (!EngineHost.QuitRequested)
@@ -34,15 +38,15 @@ public static class Program
             catch (Exception e) { Console.WriteLine("> " + e.Message); }
         }
         EngineHost.Quit();
+        server.Stop();
         return 0;
     }
 
-    // The device's start: the scenes registered, the data kept beside the program, the server's
-    // URLs pointed at this machine, and the first scene loaded.
+    // The device's start: the scenes registered, the server's URLs pointed at this machine, and
+    // the first scene loaded.
     public static void Boot(Func<string, string> rewriteUrl)
     {
         HostScenes.Register();
-        EngineHost.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "device");
         EngineHost.RewriteUrl = rewriteUrl;
         SceneManager.LoadScene("PreSplash");
     }
@@ -65,7 +69,7 @@ public static class Program
                 return Show();
             case "wait":
                 if (int.TryParse(arg, out int frames)) EngineHost.Run(frames);
-                else if (!EngineHost.RunUntil(() => Find(arg) != null, WaitLimit)) return "> " + arg + " is not shown";
+                else if (!EngineHost.RunUntil(() => arg.Split('|').Any(n => Find(n) != null), WaitLimit)) return "> " + arg + " is not shown";
                 return "> waited";
         }
         return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] [onto] | show | wait <frames or name> | quit";

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The program's start as the host runs it: PreSplash, the title's version check, downloads and
+/// login against the stand-in server, the in-app check, then the Main scene's main menu.
+/// </summary>
+public class StartTests
+{
+	const int MaxFrames = 900;	// 30 seconds of real time
+
+	[Fact]
+	public void Start_DeviceThatPlayedTheTutorial_ShowsTheServersAccountOnTheMainMenu()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
+		string dataPath = EngineHost.DataPath;
+		EngineHost.DataPath = Path.Combine(folder, "device");
+		EngineHost.Reset();
+		var server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(folder, "server"));
+		server.Start();
+		try
+		{
+			EngineHost.RealTime = true;
+			Singleton<LocalData>.Instance.SaveBool(LocalData.DataType.TutorialComplete, true);
+			Program.Boot(GameServer.LocalUrl(server.HttpPort));
+
+			Assert.True(EngineHost.RunUntil(() => Program.Find("Title/btnLogin") != null, MaxFrames));
+			UICamera.Click(Program.Find("Title/btnLogin"));
+			Assert.True(EngineHost.RunUntil(() => Program.Find("PanelModeSelect") != null, MaxFrames));
+
+			// The account as the server keeps it: the new player it registered.
+			string file = Path.Combine(folder, "server", Singleton<UserManager>.Instance.LocalUser.ID + ".json");
+			PlayerState account = JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(file), new JsonSerializerOptions { IncludeFields = true });
+			Assert.True(account.chip > 0);
+			Assert.Equal(account.level.ToString(), Label("labelLv"));
+			Assert.Equal(account.chip.ToString("#,0"), Label("labelChip"));
+			Assert.Equal(account.cash.ToString("#,0"), Label("labelCash"));
+			Assert.StartsWith(account.stamina + "/", Label("labelTicket"));
+		}
+		finally
+		{
+			EngineHost.Reset();
+			EngineHost.RewriteUrl = null;
+			EngineHost.RealTime = false;
+			EngineHost.DataPath = dataPath;
+			server.Stop();
+			Directory.Delete(folder, true);
+		}
+	}
+
+	static string Label(string name)
+	{
+		return Program.Find("PanelModeSelect/ItemBarMain(Clone)/" + name).GetComponent<UILabel>().text;
+	}
+
+	static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
