@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -14,5 +15,16 @@ static class TestRun
 	internal static void Init()
 	{
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// A program that never ran: the engine's objects go, and so do the plain singletons (Singleton<T>).
+	internal static void NewWorld()
+	{
+		EngineHost.Reset();
+		foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
+		{
+			if (type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructor(Type.EmptyTypes) != null)
+				typeof(Singleton<>).MakeGenericType(type).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
 	}
 }

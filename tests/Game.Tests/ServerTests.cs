@@ -31,7 +31,7 @@ public class ServerTests : IClassFixture<ServerTests.LoggedIn>
 		public LoggedIn()
 		{
 			EngineHost.DataPath = Path.Combine(m_folder, "client");	// a device that never ran the game
-			EngineHost.Reset();
+			TestRun.NewWorld();
 			Server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(m_folder, "server"));
 			Server.Start();
 			EngineHost.RewriteUrl = GameServer.LocalUrl(Server.HttpPort);
