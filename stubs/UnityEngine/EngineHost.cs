@@ -46,11 +46,19 @@ namespace UnityEngine
 
         // A scene is built by its builder (objects and components, inspector values set) when loaded;
         // Awake/OnEnable run after the builder returns. A bundle's scenes are those registered with its name.
-        public static void RegisterScene(string name, Action builder, string bundleName = null) => scenes[name] = (builder, bundleName);
+        // A null builder takes the registration back.
+        public static void RegisterScene(string name, Action builder, string bundleName = null)
+        {
+            if (builder is null) scenes.Remove(name); else scenes[name] = (builder, bundleName);
+        }
 
         // Resources.Load(path) returns the prefab built once by the builder: an asset that runs no
         // lifecycle until instantiated.
-        public static void RegisterPrefab(string path, Func<GameObject> builder) { prefabBuilders[path] = builder; prefabs.Remove(path); }
+        public static void RegisterPrefab(string path, Func<GameObject> builder)
+        {
+            if (builder is null) prefabBuilders.Remove(path); else prefabBuilders[path] = builder;
+            prefabs.Remove(path);
+        }
         public static void RegisterPrefab(string path, Action<GameObject> builder) =>
             RegisterPrefab(path, () => { var go = new GameObject(Path.GetFileName(path)); builder(go); return go; });
 
@@ -119,7 +127,9 @@ namespace UnityEngine
         // Destroys every object and clears the engine's state; registered builders and settings stay.
         public static void Reset()
         {
-            foreach (GameObject go in Roots()) DestroyNow(go);
+            // Objects made by OnDestroy handlers (a singleton asked for while it goes) go too.
+            for (int pass = 0; pass < 3 && Roots().Any(); pass++)
+                foreach (GameObject go in Roots()) DestroyNow(go);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); pendingLoads.Clear();
             loadedScenes.Clear(); prefabs.Clear(); touches.Clear(); nextTouches.Clear(); keys.Clear(); nextKeys.Clear();
             activeScene = ""; buildingScene = null; holdLifecycle = buildingAsset = 0;

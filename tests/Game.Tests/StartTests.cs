@@ -21,7 +21,7 @@ public class StartTests
 		string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
 		string dataPath = EngineHost.DataPath;
 		EngineHost.DataPath = Path.Combine(folder, "device");
-		EngineHost.Reset();
+		TestRun.NewWorld();
 		var server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(folder, "server"));
 		server.Start();
 		try
@@ -46,6 +46,7 @@ public class StartTests
 		finally
 		{
 			EngineHost.Reset();
+			HostScenes.Unregister();
 			EngineHost.RewriteUrl = null;
 			EngineHost.RealTime = false;
 			EngineHost.DataPath = dataPath;
