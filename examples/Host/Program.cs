@@ -75,10 +75,13 @@ public static class Program
         return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] [onto] | show | wait <frames or name> | quit";
     }
 
-    // A shown object by name, or by a path whose last names match (e.g. "PanelModeSelect/btnRanking").
+    // A shown object by name, or by a path whose last names match (e.g. "PanelModeSelect/btnRanking"),
+    // on the topmost panel that shows one.
     public static GameObject Find(string nameOrPath) =>
-        UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy)
-            .FirstOrDefault(t => ("/" + Path(t)).EndsWith("/" + nameOrPath.TrimStart('/')))?.gameObject;
+        UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => ("/" + Path(t)).EndsWith("/" + nameOrPath.TrimStart('/')))
+            .Select(t => (t, panel: t.GetComponentInParent<UIPopupPanel>()?.GetComponent<UIPanel>()))
+            .Where(f => f.panel == null || f.panel.alpha != 0f).OrderByDescending(f => f.panel?.depth ?? int.MaxValue)
+            .FirstOrDefault().t?.gameObject;
 
     // A touch on the shoot area (the in-game common panel): pressed there, moved over frames (at
     // the last onto the given object, if any), released.
