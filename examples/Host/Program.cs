@@ -102,7 +102,7 @@ public static class Program
         EngineHost.Frame();
     }
 
-    // The panels shown (topmost last) and the texts of their labels shown.
+    // The panels shown (topmost last), the texts of their labels and their buttons.
     public static string Show() => string.Join("\n", UnityEngine.Object.FindObjectsOfType<UIPopupPanel>()
         .Where(p => p.gameObject.activeInHierarchy && p.GetComponent<UIPanel>()?.alpha != 0f).OrderBy(p => p.GetComponent<UIPanel>()?.depth)
         .Select(p => "[" + p.name + "]" + string.Concat(p.GetComponentsInChildren<UILabel>()
