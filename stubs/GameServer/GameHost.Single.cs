@@ -164,7 +164,7 @@ namespace StandInServer
             {
                 sessionID = p.id, nickName = p.nickname, level = (short)p.level, nation = p.country, periodNum = period, earnedChip = stat.chip,
                 startTimeTicks = stat.start, endTimeTicks = stat.end, lastChallengeLevel = stat.challengeLevel, archeryPoint = stat.point,
-                subGroupID = group, subLeagueID = 0, fbUserID = p.fbUserId, previousClearTicks = stat.best,
+                subGroupID = group, subLeagueID = group, fbUserID = p.fbUserId, previousClearTicks = stat.best,
             });
         }
 
