@@ -33,7 +33,12 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		readonly string m_dataPath = EngineHost.DataPath;
 		readonly GameServer m_server;
 
-		public Lobby()
+		public Lobby() : this(p => { })
+		{
+		}
+
+		// The same player, changed before the server reads it.
+		protected Lobby(Action<PlayerState> setup)
 		{
 			EngineHost.DataPath = Path.Combine(m_folder, "device");
 			TestRun.NewWorld();
@@ -53,6 +58,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			int[][] items = { new[] { 101, 0 }, new[] { 201, 1 }, new[] { 301, 0 }, new[] { 401, 0 }, new[] { 501, 3 }, new[] { 502, 3 }, new[] { 102, 40 } };
 			for (int i = 0; i < items.Length; i++)
 				player.items.Add(new ItemState { id = i + 1, table = items[i][0], dur = items[i][1] });
+			setup(player);
 			Directory.CreateDirectory(Path.Combine(m_folder, "server"));
 			File.WriteAllText(Path.Combine(m_folder, "server", Id + ".json"), JsonSerializer.Serialize(player, Json));
 
