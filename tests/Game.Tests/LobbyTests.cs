@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading;
 using StandInServer;
@@ -59,7 +57,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			Singleton<LocalData>.Instance.SaveBool(LocalData.DataType.TutorialComplete, true);
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerID, Id.ToString());
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerKey, player.key);
-			m_server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(m_folder, "server"));
+			m_server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(m_folder, "server"));
 			m_server.Start();
 			EngineHost.RealTime = true;
 			Program.Boot(GameServer.LocalUrl(m_server.HttpPort));
@@ -102,14 +100,6 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			Directory.Delete(m_folder, true);
 		}
 
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
 	}
 
 	readonly Lobby m_lobby;

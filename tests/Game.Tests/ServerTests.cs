@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using NetworkCommon;
 using StandInServer;
 using TableHeader;
@@ -32,7 +30,7 @@ public class ServerTests : IClassFixture<ServerTests.LoggedIn>
 		{
 			EngineHost.DataPath = Path.Combine(m_folder, "client");	// a device that never ran the game
 			TestRun.NewWorld();
-			Server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(m_folder, "server"));
+			Server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(m_folder, "server"));
 			Server.Start();
 			EngineHost.RewriteUrl = GameServer.LocalUrl(Server.HttpPort);
 			EngineHost.RealTime = true;
@@ -58,14 +56,6 @@ public class ServerTests : IClassFixture<ServerTests.LoggedIn>
 			Directory.Delete(m_folder, true);
 		}
 
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
 	}
 
 	/// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
 using StandInServer;
 using UnityEngine;
@@ -22,7 +20,7 @@ public class StartTests
 		string dataPath = EngineHost.DataPath;
 		EngineHost.DataPath = Path.Combine(folder, "device");
 		TestRun.NewWorld();
-		var server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(folder, "server"));
+		var server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(folder, "server"));
 		server.Start();
 		try
 		{
@@ -60,12 +58,4 @@ public class StartTests
 		return Program.Find("PanelModeSelect/ItemBarMain(Clone)/" + name).GetComponent<UILabel>().text;
 	}
 
-	static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
 }
