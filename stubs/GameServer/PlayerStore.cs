@@ -105,7 +105,10 @@ namespace StandInServer
 
         public void Save(PlayerState p)
         {
-            File.WriteAllText(Path.Combine(_server.DataFolder, p.id + ".json"), JsonSerializer.Serialize(p, Json));
+            // Written aside, then put in place, so a reader never sees half a file.
+            string file = Path.Combine(_server.DataFolder, p.id + ".json");
+            File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(p, Json));
+            File.Move(file + ".tmp", file, true);
         }
 
         /// <summary>

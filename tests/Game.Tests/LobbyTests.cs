@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
-using System.Threading;
 using StandInServer;
 using TableHeader;
 using UnityEngine;
@@ -72,21 +71,11 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		}
 
 		/// <summary>
-		/// The account as the server keeps it (read again while the server is writing it).
+		/// The account as the server keeps it.
 		/// </summary>
 		public PlayerState Account()
 		{
-			for (int i = 0; ; i++)
-			{
-				try
-				{
-					return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(Path.Combine(m_folder, "server", Id + ".json")), Json);
-				}
-				catch (Exception) when (i < 10)
-				{
-					Thread.Sleep(20);
-				}
-			}
+			return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(Path.Combine(m_folder, "server", Id + ".json")), Json);
 		}
 
 		public void Dispose()
