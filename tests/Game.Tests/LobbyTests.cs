@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
-using System.Threading;
 using StandInServer;
 using TableHeader;
 using UnityEngine;
@@ -65,7 +62,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			Singleton<LocalData>.Instance.SaveBool(LocalData.DataType.TutorialComplete, true);
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerID, Id.ToString());
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerKey, player.key);
-			m_server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(m_folder, "server"));
+			m_server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(m_folder, "server"));
 			m_server.Start();
 			EngineHost.RealTime = true;
 			Program.Boot(GameServer.LocalUrl(m_server.HttpPort));
@@ -80,21 +77,11 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		}
 
 		/// <summary>
-		/// The account as the server keeps it (read again while the server is writing it).
+		/// The account as the server keeps it.
 		/// </summary>
 		public PlayerState Account()
 		{
-			for (int i = 0; ; i++)
-			{
-				try
-				{
-					return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(Path.Combine(m_folder, "server", Id + ".json")), Json);
-				}
-				catch (Exception) when (i < 10)
-				{
-					Thread.Sleep(20);
-				}
-			}
+			return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(Path.Combine(m_folder, "server", Id + ".json")), Json);
 		}
 
 		public void Dispose()
@@ -108,14 +95,6 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			Directory.Delete(m_folder, true);
 		}
 
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
 	}
 
 	readonly Lobby m_lobby;
