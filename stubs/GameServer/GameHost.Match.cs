@@ -421,8 +421,9 @@ namespace StandInServer
 
         #region End, rematch, leave
         /// <summary>
-        /// The winner takes twice the stake (entry and rent fees) and its gear's WinnerBonus percent
-        /// of it, a draw gives the stake back; experience by the stage, the history and the period's
+        /// The winner takes the pot less both rent fees (twice the entry fee, as PanelVSResult shows
+        /// it) and its gear's WinnerBonus percent of the stake (entry and rent fees), a draw gives
+        /// the entry fee back; experience by the stage, the history and the period's
         /// ranking records are kept. One who left gets nothing but the loss.
         /// </summary>
         void EndMatch(Match m, Seat winner, Seat leaver)
@@ -445,7 +446,7 @@ namespace StandInServer
                     continue;
                 }
                 bool draw = winner == null;
-                int earned = seat == winner ? stake * 2 : draw ? stake : 0;
+                int earned = seat == winner ? m.info.EntryFee * 2 : draw ? m.info.EntryFee : 0;
                 int extra = seat == winner ? Players.EffectValue(p, Enum_EffectType.WinnerBonus) * stake / 100 : 0;
                 var change = new Change { player = true };
                 p.chip = Math.Min(p.chip + earned + extra, T.Config("MaximumChip"));

@@ -140,7 +140,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 	}
 
 	// Back on the main menu: the panels closed have played their way out.
-	static void Home()
+	internal static void Home()
 	{
 		Assert.True(EngineHost.RunUntil(() => UIPopupPanelManager.CurrentLevel == 0 && UnityEngine.Object.FindObjectsOfType<UIPopupPanel>()
 			.All(p => p is PanelModeSelect || !p.gameObject.activeInHierarchy || p.GetComponent<UIPanel>()?.alpha == 0f), MaxFrames), Program.Show());

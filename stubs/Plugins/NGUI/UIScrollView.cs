@@ -102,10 +102,10 @@ public class UIScrollView : MonoBehaviour
         UpdateScrollbars(false);
     }
 
-    // Places the view as the scroll bars show, or at the content's start where there is none.
+    // Places the view as the scroll bars show (without any it stays where it is).
     public void UpdatePosition()
     {
-        if (mIgnoreCallbacks) return;
+        if (mIgnoreCallbacks || horizontalScrollBar == null && verticalScrollBar == null) return;
         mCalculatedBounds = false;
         Vector2 pv = NGUIMath.GetPivotOffset(contentPivot);
         SetDragAmount(horizontalScrollBar != null ? horizontalScrollBar.value : pv.x, verticalScrollBar != null ? verticalScrollBar.value : 1f - pv.y);
