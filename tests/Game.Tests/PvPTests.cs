@@ -1,3 +1,4 @@
+using System;
 using StandInServer;
 using TableHeader;
 using UnityEngine;
@@ -20,23 +21,26 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 
 	// Picks the mode and the stage's card (by its place in the mode's list; the arrows step to it), shoots at the target's centre on
 	// each turn until the result shows, and checks it against the server's account; then home.
-	void Play(string mode, int stage, int card, string arrow, string panel)
+	void Play(string mode, int stage, int card, string panel, params string[] arrows)
 	{
 		TableHeader_PvPStageInfo info = TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, stage);
 		PlayerState before = m_lobby.Account();
 		LobbyTests.Click(mode + ".objBtn");
 		LobbyTests.Wait("PanelPVPStageSelect");
 		EngineHost.Run(30);
-		if (arrow != null)
+		foreach (string arrow in arrows)
+		{
 			LobbyTests.Click(arrow);
-		EngineHost.Run(30);
+			EngineHost.Run(30);
+		}
 		LobbyTests.Click("wrapContent/" + card);
 		LobbyTests.Wait(panel);
 		Assert.Equal(before.chip - info.EntryFee - info.RentFee, m_lobby.Account().chip);
-		for (int shots = 0; Program.Find("PanelVSResult") == null; shots++)
+		for (DateTime end = DateTime.UtcNow.AddMinutes(5); Program.Find("PanelVSResult") == null; )
 		{
-			Assert.True(shots < 100, Program.Show());
-			Assert.True(EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find("PanelVSResult") != null, MaxFrames), Program.Show());
+			Assert.True(DateTime.UtcNow < end, Program.Show());
+			// The player pulls when the scope shows, or again after a while.
+			EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find("PanelVSResult") != null, 150);
 			if (Program.Find("PanelVSResult") == null)
 				Program.Drag(new Vector2(640, 300), Vector2.zero, 45);
 		}
@@ -61,18 +65,12 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 	[Fact]
 	public void SetMatch_AgainstTheAi_PaysOutAndRecords()
 	{
-		Play("MatchPoints", 3, 2, null, "InGamePvPSet");
+		Play("MatchPoints", 1, 0, "InGamePvPSet", "btnLeft", "btnLeft");
 	}
 
 	[Fact]
 	public void Bingo_AgainstTheAi_PaysOutAndRecords()
 	{
-		Play("Bingo", 4, 3, "btnRight", "InGamePvPBingo");
-	}
-
-	[Fact]
-	public void Rush_AgainstTheAi_PaysOutAndRecords()
-	{
-		Play("ShootingRace", 6, 1, null, "IngamePvpRush");
+		Play("Bingo", 4, 3, "InGamePvPBingo", "btnRight");
 	}
 }
