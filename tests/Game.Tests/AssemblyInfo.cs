@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using StandInServer;
 using UnityEngine;
 using Xunit;
 
@@ -38,5 +39,26 @@ static class TestRun
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
 		return port;
+	}
+
+	// A server of the test's own on free ports, keeping its players in the folder's "server".
+	internal static GameServer StartServer(string folder)
+	{
+		var server = new GameServer(FreePort(), FreePort(), FreePort(), Path.Combine(folder, "server"));
+		server.Start();
+		return server;
+	}
+
+	// The end of a world booted against a server of the test's own: the engine's objects and the
+	// host's scenes go, the engine's settings come back, the server stops and its folder goes.
+	internal static void EndWorld(GameServer server, string folder, string dataPath)
+	{
+		EngineHost.Reset();
+		HostScenes.Unregister();
+		EngineHost.RewriteUrl = null;
+		EngineHost.RealTime = false;
+		EngineHost.DataPath = dataPath;
+		server.Stop();
+		Directory.Delete(folder, true);
 	}
 }

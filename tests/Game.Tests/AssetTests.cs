@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using TableHeader;
 using UnityEngine;
@@ -72,10 +71,7 @@ public class AssetTests
 	{
 		EngineHost.Reset();
 		// A free port on this machine; the listener fails the first request and serves the second.
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
+		string url = "http://127.0.0.1:" + TestRun.FreePort() + "/";
 		var listener = new HttpListener();
 		listener.Prefixes.Add(url);
 		listener.Start();

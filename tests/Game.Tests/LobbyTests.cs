@@ -62,8 +62,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			Singleton<LocalData>.Instance.SaveBool(LocalData.DataType.TutorialComplete, true);
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerID, Id.ToString());
 			Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerKey, player.key);
-			m_server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(m_folder, "server"));
-			m_server.Start();
+			m_server = TestRun.StartServer(m_folder);
 			EngineHost.RealTime = true;
 			Program.Boot(GameServer.LocalUrl(m_server.HttpPort));
 			Assert.True(EngineHost.RunUntil(() => Program.Find("Title/btnLogin") != null, MaxFrames));
@@ -86,15 +85,8 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 
 		public void Dispose()
 		{
-			EngineHost.Reset();
-			HostScenes.Unregister();
-			EngineHost.RewriteUrl = null;
-			EngineHost.RealTime = false;
-			EngineHost.DataPath = m_dataPath;
-			m_server.Stop();
-			Directory.Delete(m_folder, true);
+			TestRun.EndWorld(m_server, m_folder, m_dataPath);
 		}
-
 	}
 
 	readonly Lobby m_lobby;

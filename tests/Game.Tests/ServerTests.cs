@@ -30,8 +30,7 @@ public class ServerTests : IClassFixture<ServerTests.LoggedIn>
 		{
 			EngineHost.DataPath = Path.Combine(m_folder, "client");	// a device that never ran the game
 			TestRun.NewWorld();
-			Server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(m_folder, "server"));
-			Server.Start();
+			Server = TestRun.StartServer(m_folder);
 			EngineHost.RewriteUrl = GameServer.LocalUrl(Server.HttpPort);
 			EngineHost.RealTime = true;
 
@@ -48,14 +47,8 @@ public class ServerTests : IClassFixture<ServerTests.LoggedIn>
 
 		public void Dispose()
 		{
-			EngineHost.Reset();
-			EngineHost.RewriteUrl = null;
-			EngineHost.RealTime = false;
-			EngineHost.DataPath = m_dataPath;
-			Server.Stop();
-			Directory.Delete(m_folder, true);
+			TestRun.EndWorld(Server, m_folder, m_dataPath);
 		}
-
 	}
 
 	/// <summary>

@@ -20,8 +20,7 @@ public class StartTests
 		string dataPath = EngineHost.DataPath;
 		EngineHost.DataPath = Path.Combine(folder, "device");
 		TestRun.NewWorld();
-		var server = new GameServer(TestRun.FreePort(), TestRun.FreePort(), TestRun.FreePort(), Path.Combine(folder, "server"));
-		server.Start();
+		GameServer server = TestRun.StartServer(folder);
 		try
 		{
 			EngineHost.RealTime = true;
@@ -43,13 +42,7 @@ public class StartTests
 		}
 		finally
 		{
-			EngineHost.Reset();
-			HostScenes.Unregister();
-			EngineHost.RewriteUrl = null;
-			EngineHost.RealTime = false;
-			EngineHost.DataPath = dataPath;
-			server.Stop();
-			Directory.Delete(folder, true);
+			TestRun.EndWorld(server, folder, dataPath);
 		}
 	}
 
@@ -57,5 +50,4 @@ public class StartTests
 	{
 		return Program.Find("PanelModeSelect/ItemBarMain(Clone)/" + name).GetComponent<UILabel>().text;
 	}
-
 }
