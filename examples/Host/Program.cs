@@ -6,6 +6,7 @@
 //                                 frames (the last onto that object), then released
 //   show                          the panels shown, with their labels' texts and their buttons
 //   wait <frames | name[|name]>   let frames pass (or until an object of one of those names is shown)
+//   pause [off]                   the app goes to the background (the home button), or comes back
 //   quit
 using System;
 using System.Collections.Concurrent;
@@ -71,8 +72,11 @@ public static class Program
                 if (int.TryParse(arg, out int frames)) EngineHost.Run(frames);
                 else if (!EngineHost.RunUntil(() => arg.Split('|').Any(n => Find(n) != null), WaitLimit)) return "> " + arg + " is not shown";
                 return "> waited";
+            case "pause":
+                EngineHost.Pause(arg != "off");
+                return arg != "off" ? "> paused" : "> resumed";
         }
-        return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] [onto] | show | wait <frames or name> | quit";
+        return "> commands: click <name or path> | drag <x> <y> <dx> <dy> [frames] [onto] | show | wait <frames or name> | pause [off] | quit";
     }
 
     // A shown object by name, or by a path whose last names match (e.g. "PanelModeSelect/btnRanking"),

@@ -73,4 +73,10 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 	{
 		Play("Bingo", 4, 3, "InGamePvPBingo", "btnRight");
 	}
+
+	[Fact]
+	public void Rush_AgainstTheAi_PaysOutAndRecords()
+	{
+		Play("ShootingRace", 6, 1, "IngamePvpRush");
+	}
 }
