@@ -230,6 +230,13 @@ public abstract class BasePhase : MonoBehaviourObject, IMessageListener
         {
             Singleton<VersionManager>.Instance_noneCreate.Clear();
         }
+
+        // A reset before the game server was reached (e.g. a refused login) must connect to the
+        // version server again.
+        if (MonoSingleton<SessionManager>.Instance_noneCreate != null)
+        {
+            MonoSingleton<SessionManager>.Instance_noneCreate.VersionFlush();
+        }
         // Creates GlobalData if it was missing, then returns to the splash scene, which starts the
         // flow again.
         Singleton<GlobalData>.Instance.game_mode = CommonDefines.GameMode.None;
