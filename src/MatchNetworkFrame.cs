@@ -133,6 +133,13 @@ public class MatchNetworkFrame : Singleton<MatchNetworkFrame>, NetworkCommon.IMe
         Player player = Singleton<UserManager>.Instance.GetPlayerData(packet.sessionID);
         if (player != null && packet.errCode == ErrCode.ReservedUseItem)
             player.SetConsumeItemState(packet.tableID, Enum_ConsumeItemState.Reserve);
+        else if (player != null && packet.errCode == ErrCode.None)
+        {
+            // A use on one's own turn applies at once, before PhasePlay reads the turn player's effects.
+            GameItem item = new GameItem();
+            item.MakeCompetitorDummy(packet.tableID);
+            player.UseItem(item);
+        }
     }
 
     [ProtocolMethod(GS2CProtocol.UseItemCancelResult, eMethodSequence.First)]
