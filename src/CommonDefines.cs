@@ -422,9 +422,9 @@ public class CommonDefines {
 		Bronze,
 		Silver,
 		Gold,
-		ETC,
-		F = ETC,
-		Looser = ETC,
+		ETC = None,
+		F = None,
+		Looser = None,
 	}
 	
 	public enum RewardType {

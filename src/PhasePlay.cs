@@ -248,8 +248,8 @@ public class PhasePlay : BasePhase {
     private string GetStageLabelValue(AnalyticsDefine.Category category) {
         var result = AnalyticsDefine.WinLoseLabelValue.noplay;
 
-        // A game result of grade F is a fail; any other value is a success.
-        if(VolatileMonoSingleton<InGameManager>.Instance_noneCreate.GetGameResult() == (int)CommonDefines.ScoreGrade.F) {
+        // A game result of 0 is a fail; any other value is a success.
+        if(VolatileMonoSingleton<InGameManager>.Instance_noneCreate.GetGameResult() == 0) {
             result = AnalyticsDefine.WinLoseLabelValue.fail;
         } else {
             result = AnalyticsDefine.WinLoseLabelValue.success;

@@ -61,7 +61,7 @@ public class PhaseStage : BasePhase
         }
         else
         {
-            // A non-null argument must be the result pair from play; Key is the grade (F means not
+            // A non-null argument must be the result pair from play; Key is the grade (0 means not
             // cleared), Value the score.
             m_resultData = (KeyValuePair<int, int>)arg;
             ChangeState(State.ShowResult);
@@ -199,8 +199,8 @@ public class PhaseStage : BasePhase
                     UIPopupPanelManager.PlayPopup(panel);
                     panel.SetData(Singleton<GlobalData>.Instance.selected_stage_index, (CommonDefines.ScoreGrade)m_resultData.Key, m_resultData.Value, onEndResult, Singleton<RankingManager>.Instance.GetPeriodKeyFromProperty(Enum_RankingType.Challenge), isFirstStage);
 
-                    // Grade F is reported as a failed run, any other grade as cleared.
-                    Singleton<GameObjectNetworkFrame>.Instance.SendSingleEnd(m_resultData.Key == (int)CommonDefines.ScoreGrade.F ? false : true);
+                    // Grade 0 is reported as a failed run, any other grade as cleared.
+                    Singleton<GameObjectNetworkFrame>.Instance.SendSingleEnd(m_resultData.Key == 0 ? false : true);
 
                     // Reset so a stale result cannot be reused on the next entry.
                     m_resultData = new KeyValuePair<int, int>();
