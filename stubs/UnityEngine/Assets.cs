@@ -109,6 +109,7 @@ namespace UnityEngine
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url;
+        readonly int frame = Time.frameCount;      // as in Unity, a download is not done in the frame it starts
         Task<(byte[] bytes, string error)> fetch;
         AssetBundle bundle;
 
@@ -138,7 +139,7 @@ namespace UnityEngine
             catch (Exception e) { return (new byte[0], e.Message); }
         }
 
-        public bool isDone => fetch.IsCompleted;
+        public bool isDone => fetch.IsCompleted && Time.frameCount > frame;
         public float progress => isDone ? 1f : 0f;
         public override bool keepWaiting => !isDone;
         public string error => fetch.Result.error;
