@@ -158,8 +158,13 @@ namespace StandInServer
             var s = new Session { host = host, p = p };
             if (ok)
             {
+                // The player's earlier session hears why (DisconnectedNotify), and its client
+                // disconnects itself; the server lets it go at once.
                 foreach (Session old in _sessions.Values.Where(o => o.p == p).ToList())
-                    _sessions.Remove(old.host);
+                {
+                    Send(old, GS2CProtocol.DisconnectedNotify, new Pack_ErrCode { errCode = ErrCode.Duplicated_Auth });
+                    Disconnected(old.host);
+                }
                 _sessions[host] = s;
             }
             Send(s, GS2CProtocol.RegistResult, new Pack_FrontServerRegistResult { ticks = DateTime.UtcNow.Ticks, code = ok ? ErrCode.None : ErrCode.ID_OR_Key_MisMatch });
