@@ -422,7 +422,8 @@ namespace StandInServer
         #region End, rematch, leave
         /// <summary>
         /// The winner takes the pot less both rent fees (twice the entry fee, as PanelVSResult shows
-        /// it) and its gear's WinnerBonus percent of the stake (entry and rent fees), a draw gives
+        /// it) and its gear's WinnerBonus percent of the stake (entry and rent fees), the loser its
+        /// gear's CheerUpBonus percent of it (as PanelVSResult shows both), a draw gives
         /// the entry fee back; experience by the stage, the history and the period's
         /// ranking records are kept. One who left gets nothing but the loss.
         /// </summary>
@@ -447,7 +448,7 @@ namespace StandInServer
                 }
                 bool draw = winner == null;
                 int earned = seat == winner ? m.info.EntryFee * 2 : draw ? m.info.EntryFee : 0;
-                int extra = seat == winner ? Players.EffectValue(p, Enum_EffectType.WinnerBonus) * stake / 100 : 0;
+                int extra = draw ? 0 : Players.EffectValue(p, seat == winner ? Enum_EffectType.WinnerBonus : Enum_EffectType.CheerUpBonus) * stake / 100;
                 var change = new Change { player = true };
                 p.chip = Math.Min(p.chip + earned + extra, T.Config("MaximumChip"));
                 Players.AddExp(p, seat == winner ? m.info.WinnerExp : draw ? m.info.DrawExp : m.info.LoserExp, change);
