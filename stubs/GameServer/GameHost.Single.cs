@@ -1,7 +1,7 @@
 // Stand-in for the game's servers (not rebuilt): the game server's single play and rankings. The
 // challenge (time attack) is a run through the ChallengePreset's stages within one ranking period,
 // each start paid in stamina; the saga's hearts are the client's own, the server keeps its stages
-// and medals. The rankings share one period (Challenge_Reset_LimitTime) and list this server's
+// and medals. The rankings share one period (a week, Tables.Period) and list this server's
 // players' records of it.
 using System;
 using System.Collections.Generic;

@@ -90,11 +90,14 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// The ranking period all rankings share: Challenge_Reset_LimitTime long, numbered from the
-        /// start of the calendar.
+        /// The ranking period all rankings share: a week (no table names its length; the profile
+        /// shows the period's records as weekly), numbered from the start of the calendar, so each
+        /// starts on a Monday, 00:00 UTC. Challenge_Reset_LimitTime is the time before its end from
+        /// which PanelPopupReset no longer offers a reset.
         /// </summary>
-        public int Period(DateTime utc) { return (int)(utc.Ticks / ConfigTime("Challenge_Reset_LimitTime").Ticks); }
-        public long PeriodEnd(int period) { return (period + 1) * ConfigTime("Challenge_Reset_LimitTime").Ticks; }
+        static readonly long PeriodTicks = TimeSpan.FromDays(7).Ticks;
+        public int Period(DateTime utc) { return (int)(utc.Ticks / PeriodTicks); }
+        public long PeriodEnd(int period) { return (period + 1) * PeriodTicks; }
 
         public int ItemOf(Enum_ItemType type) { return Items.Values.First(b => b.ItemType == type).ID; }
 

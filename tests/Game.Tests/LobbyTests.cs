@@ -40,7 +40,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 			EngineHost.DataPath = Path.Combine(m_folder, "device");
 			TestRun.NewWorld();
 			long now = DateTime.UtcNow.Ticks;
-			int period = (int)(now / TimeSpan.TicksPerDay);	// Challenge_Reset_LimitTime
+			int period = (int)(now / (TimeSpan.TicksPerDay * 7));	// a week (Tables.Period)
 			var player = new PlayerState
 			{
 				id = Id, key = "key", nickname = Name, level = 5, exp = 1300, chip = 20000, cash = 50, stamina = 5,
