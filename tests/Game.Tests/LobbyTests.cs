@@ -173,6 +173,9 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		Wait("PanelShopMain");
 		Click("menuData[Chip]/objButton");
 		Wait("PanelShopChip");
+		// The list shows the store table's three chip rows, each with its name and price.
+		Assert.Equal(3, Enumerable.Range(0, 5).Count(i => Program.Find("PanelShopChip/ScrollView/wrapContent/" + i) != null));
+		Assert.Equal(("Chips", "10"), (Label("PanelShopChip/ScrollView/wrapContent/0/labelName"), Label("PanelShopChip/ScrollView/wrapContent/0/labelPrice")));
 		Click("PanelShopChip/ScrollView/wrapContent/0/btnBuy");
 		Wait("PanelPopupItem");
 		PlayerState after = m_lobby.Account();
@@ -190,6 +193,7 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		Wait("PanelPopupMessage/btnTitleNoneOk");
 		Assert.Equal("The purchase failed.", Label("PanelPopupMessage/labelTitleNoneMessage"));
 		Assert.Equal(after.cash, m_lobby.Account().cash);
+		Assert.Null(InAppManager.Instance.ActivatedProductID);	// free for the next purchase
 		Click("PanelPopupMessage/btnTitleNoneOk");
 		Click("MainMenu.btn");
 		Wait("PanelShopMain");

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The platform services as the game uses them: billing through InAppManager with the unpaid store,
+/// The platform services as the game uses them: billing through InAppManager (a purchase the store has paid),
 /// and the local pushes LocalPushManager sets when the game is paused.
 /// </summary>
 public class PlatformTests
@@ -18,62 +18,6 @@ public class PlatformTests
 		Singleton<TableManager>.Instance.Clear();
 		string revision = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "attached.txt"))[0].Split(',')[0];
 		Singleton<TableManager>.Instance.LoadTables(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", revision + Encryption.FILE_EXTENTION));
-	}
-
-	[Fact]
-	public void InAppManager_AtStart_ReportsEmptyInventory()
-	{
-		EngineHost.Reset();
-		LoadTables();
-		GoogleIAB.SetPurchasesForTests();
-		bool? checkedInventory = null;
-		int purchaseEvents = 0;
-		InAppManager.CheckInventoryCompleteEvent onCheck = result => checkedInventory = result;
-		InAppManager.PurchaseCompleteEvent onPurchase = (result, data, error, canceled) => purchaseEvents++;
-		InAppManager.ConsumeCompleteEvent onConsume = id => purchaseEvents++;
-		InAppManager.OnCheckInventoryCompleteEvent += onCheck;
-		InAppManager.OnPurchaseCompleteEvent += onPurchase;
-		InAppManager.OnConsumeCompleteEvent += onConsume;
-		try
-		{
-			// As InitScene's CheckInApps: the store table's product ids.
-			string[] products = Singleton<TableManager>.Instance.GetInAppItems().Select(store => store.ProductID).ToArray();
-			Assert.Contains("archery.cash.100", products);
-			InAppManager.Instance.Clear();
-			InAppManager.Instance.Init(products);
-
-			Assert.True(EngineHost.RunUntil(() => checkedInventory != null, 10));
-			EngineHost.Run(3);
-			Assert.True(checkedInventory);
-			Assert.True(InAppManager.Instance.IsAvailable);
-			// Nothing to hand to the server: ProcessInAppItems goes straight on to End.
-			Assert.Empty(InAppManager.Instance.GetPurchasedList());
-			Assert.Equal(0, purchaseEvents);
-		}
-		finally
-		{
-			InAppManager.OnCheckInventoryCompleteEvent -= onCheck;
-			InAppManager.OnPurchaseCompleteEvent -= onPurchase;
-			InAppManager.OnConsumeCompleteEvent -= onConsume;
-		}
-	}
-
-	[Fact]
-	public void InAppManager_Purchase_EndsInFailurePopup()
-	{
-		EngineHost.Reset();
-		GoogleIAB.SetPurchasesForTests();
-		I2.Loc.LocalizationManager.CurrentLanguage = "English";
-		PanelPopupMessage message = UITests.MessagePanel(UITests.UIRoot(), "PanelPopupMessage");
-		// The purchase results reach the game through the network frame, as after InitScene's Connect.
-		Singleton<GameObjectNetworkFrame>.Instance.Init();
-
-		InAppManager.Instance.PurchaseItem("archery.cash.100", string.Empty, "lobby");
-		Assert.Equal("archery.cash.100", InAppManager.Instance.ActivatedProductID);
-
-		Assert.True(EngineHost.RunUntil(() => message.IsIn, 10));
-		Assert.Null(InAppManager.Instance.ActivatedProductID);
-		Assert.Equal("The purchase failed.", UITests.Field<UILabel>(message, "labelTitleNoneMessage").text);
 	}
 
 	[Fact]

@@ -1,18 +1,22 @@
 using System.Linq;
+using NetworkCommon;
 using StandInServer;
+using TableHeader;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The single-player modes from the main menu, played with shots against the stand-in server: the
-/// time attack and the saga. Each test starts and ends on the main menu.
+/// time attack (its pause, its ranking's reset) and the saga; and the equipment tutorial, which this
+/// world's player is due. Each test starts and ends on the main menu.
 /// </summary>
 public class SingleTests : IClassFixture<SingleTests.Player>
 {
 	const int MaxFrames = 900;	// 30 seconds of real time
 
 	/// <summary>
-	/// The lobby's player, who has not played this period's time attack yet.
+	/// The lobby's player, who has not played this period's time attack yet, with only the starting
+	/// gear (no Oak Bow) and 10 cash.
 	/// </summary>
 	public class Player : LobbyTests.Lobby
 	{
@@ -20,6 +24,8 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 		{
 			p.challenge = p.challenge.Select(c => (byte)0).ToList();
 			p.ranks[p.challengePeriod] = new RankStat();
+			p.items.RemoveAll(i => i.table == 102);
+			p.cash = 10;
 		})
 		{
 		}
@@ -52,19 +58,43 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 			LobbyTests.Click("btnPlayGuest");
 	}
 
-	[Fact]
-	public void TimeAttack_FirstStage_PaysStamina_ClearsWithShots_AndOpensTheNext()
+	// Counts the time attack's end results the client receives.
+	sealed class EndResults : IMessageListener
 	{
-		PlayerState before = m_player.Account();
+		public MessageListener Listener { get; }
+		public int count;
+
+		public EndResults() { Listener = new MessageListener(this); }
+
+		[ProtocolMethod(GS2CProtocol.SingleEndResult, eMethodSequence.Fifth)]
+		void OnSingleEndResult(Pack_SingleResult packet) => count++;
+	}
+
+	// The time attack's stage list (its notice shows on the first visit).
+	static void TimeAttack()
+	{
 		LobbyTests.Click("Stage.objBtn");
 		LobbyTests.Wait("PanelChallengeTimeAttack");
 		EngineHost.Run(10);
 		if (Program.Find("PanelPopupTimeAttackNoti") != null)
 			LobbyTests.Click("PanelPopupTimeAttackNoti/btnOk");
+	}
+
+	// The time attack's first stage, started from its list.
+	static void StartFirstStage()
+	{
+		TimeAttack();
 		LobbyTests.Click("ScrollView/wrapContent/0");
 		LobbyTests.Wait("PanelPopupTimeAttackInfo");
 		LobbyTests.Click("PanelPopupTimeAttackInfo/btnStart");
 		LobbyTests.Wait("InGameStage");
+	}
+
+	[Fact]
+	public void TimeAttack_FirstStage_PaysStamina_ClearsWithShots_AndOpensTheNext()
+	{
+		PlayerState before = m_player.Account();
+		StartFirstStage();
 		Assert.Equal(before.stamina - 1, m_player.Account().stamina);
 
 		// Five tens make the stage's 50 points; the run's time since its start is shown.
@@ -103,6 +133,106 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 
 		LobbyTests.Click("PanelPopupChallengeResult/btnMenu");
 		LobbyTests.Wait("m_obInfoChild/2/ItemChallengeStage/labelChallengeNum");
+		LobbyTests.Click("MainMenu.btn");
+		Home();
+	}
+
+	[Fact]
+	public void Pause_ResumesThePlay_AndLeavingEndsTheStageUncleared()
+	{
+		PlayerState before = m_player.Account();
+		StartFirstStage();
+		LobbyTests.Wait("btnPause");
+		LobbyTests.Click("btnPause");
+		LobbyTests.Wait("PanelPopupPause");
+		Assert.Equal("Leave the stage? Your record will not be saved.", LobbyTests.Label("labelExitMessage"));
+		LobbyTests.Click("btnResume");
+		Assert.True(EngineHost.RunUntil(() => Program.Find("PanelPopupPause") == null && Program.Find("scriptScope") != null, MaxFrames), Program.Show());
+		Program.Drag(new Vector2(640f, 300f), Vector2.zero, 45);
+		Assert.True(EngineHost.RunUntil(() => LobbyTests.Label("InGameStage/labelScore") == "10", MaxFrames), Program.Show());
+
+		// Leaving ends the run uncleared (the ticket stays paid) and goes back to the stage list.
+		LobbyTests.Wait("btnPause");
+		LobbyTests.Click("btnPause");
+		LobbyTests.Click("btnExit");
+		LobbyTests.Wait("PanelChallengeTimeAttack");
+		PlayerState after = m_player.Account();
+		Assert.Equal((before.stamina - 1, -1), (after.stamina, after.challengeIndex));
+		Assert.Equal(before.challenge, after.challenge);
+		LobbyTests.Click("MainMenu.btn");
+		Home();
+	}
+
+	[Fact]
+	public void ChallengeReset_ShowsItsPrice_ShortOfCashOpensTheCashShop_ThenTakesTheProgressBack()
+	{
+		// The first stage cleared in this period, as its start and end requests leave it (its play is the
+		// time attack test's).
+		GameObjectNetworkFrame net = Singleton<GameObjectNetworkFrame>.Instance;
+		var ended = new EndResults();
+		net.SendSingleStart(Enum_SinglePlayType.Challenge, int.Parse(net.challenge_preset[0]), 0);
+		net.SendSingleEnd(true);
+		Assert.True(EngineHost.RunUntil(() => ended.count == 1, MaxFrames));
+		ended.Listener.Finalization();
+		int cash = m_player.Account().cash;
+		// The reset is offered until a day (Challenge_Reset_LimitTime) before the period's end: with the
+		// client's clock a day behind, it is offered on any day.
+		GlobalData clock = Singleton<GlobalData>.Instance;
+		clock.SetTimeDiff(clock.GetServerTime().AddDays(-1));
+		try
+		{
+			TimeAttack();
+			LobbyTests.Click("PanelChallengeTimeAttack/btnRanking");
+			LobbyTests.Wait("PanelPopupRankingChallenge");
+			LobbyTests.Click("btnReset");
+			LobbyTests.Wait("objReset/btnOk");
+			Assert.Equal("20", LobbyTests.Label("PanelPopupReset/labelOk"));	// the cash of store row TimeRaceResetStoreId
+
+			// Short of cash, the cash shop; its mailbox holds the national ranking's 50.
+			LobbyTests.Click("objReset/btnOk");
+			LobbyTests.Wait("PanelShopCash");
+			LobbyTests.Click("MailBox.btn");
+			LobbyTests.Wait("PanelPopupMailBox");
+			UICamera.Click(UnityEngine.Object.FindObjectsOfType<UIObjectMailboxItem>()
+				.Single(row => row.transform.Find("labelMsg").GetComponent<UILabel>().text == "National Ranking").transform.Find("btnGet").gameObject);
+			LobbyTests.Wait("PanelPopupItem");
+			LobbyTests.Click("PanelPopupItem/btnClose");
+			LobbyTests.Click("MainMenu.btn");
+			LobbyTests.Click("objReset/btnOk");
+			LobbyTests.Wait("objResetComplete/btnCompleteOk");
+			PlayerState after = m_player.Account();
+			Assert.Equal((cash + 50 - 20, 0), (after.cash, after.challenge.Count(c => c > 0)));
+			LobbyTests.Click("btnCompleteOk");
+		}
+		finally
+		{
+			clock.SetTimeDiff(clock.GetServerTime().AddDays(1));
+		}
+		// Back on the list, the first stage is the one to play.
+		LobbyTests.Click("PanelPopupRankingChallenge/btnClose");
+		Assert.True(EngineHost.RunUntil(() => LobbyTests.Label("ScrollView/wrapContent/0/labelStageEnable") == "1", MaxFrames), Program.Show());
+		LobbyTests.Click("MainMenu.btn");
+		Home();
+	}
+
+	[Fact]
+	public void EquipmentTutorial_ForTheStartingGear_StepsThroughToItsEnd_AndIsDone()
+	{
+		LobbyTests.Click("Equipment.btn");
+		LobbyTests.Wait("TutorialEquipment");
+		LobbyTests.Click("stepData[0].btnNext");
+		Assert.Null(Program.Find("stepData[0].btnNext"));
+		LobbyTests.Click("stepData[1].btnNext");
+		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialEquipComplete));
+		Assert.True(EngineHost.RunUntil(() => Program.Find("TutorialEquipment") == null, MaxFrames));
+
+		// Done, it doesn't show again.
+		LobbyTests.Click("MainMenu.btn");
+		Home();
+		LobbyTests.Click("Equipment.btn");
+		LobbyTests.Wait("PanelEquipment");
+		EngineHost.Run(10);
+		Assert.Null(Program.Find("TutorialEquipment"));
 		LobbyTests.Click("MainMenu.btn");
 		Home();
 	}

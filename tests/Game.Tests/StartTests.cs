@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using StandInServer;
 using UnityEngine;
@@ -39,6 +40,11 @@ public class StartTests
 			Assert.Equal(account.chip.ToString("#,0"), Label("labelChip"));
 			Assert.Equal(account.cash.ToString("#,0"), Label("labelCash"));
 			Assert.StartsWith(account.stamina + "/", Label("labelTicket"));
+			// The device keeps the account for its next start; the client has the account's items.
+			Assert.Equal((account.id.ToString(), account.key), (Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerID, ""),
+				Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerKey, "")));
+			Assert.Equal(account.items.Select(i => (i.table, i.dur)).OrderBy(i => i.table),
+				Singleton<UserManager>.Instance.LocalUser.Items.Select(i => (i.TableID, i.DurablePoint)).OrderBy(i => i.TableID));
 		}
 		finally
 		{
