@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using Nettention.Proud;
 using NetworkCommon;
@@ -90,6 +91,11 @@ public class StartTests : IClassFixture<StartTests.Started>
 		Assert.Equal(account.chip.ToString("#,0"), Label("labelChip"));
 		Assert.Equal(account.cash.ToString("#,0"), Label("labelCash"));
 		Assert.StartsWith(account.stamina + "/", Label("labelTicket"));
+		// The device keeps the account for its next start; the client has the account's items.
+		Assert.Equal((account.id.ToString(), account.key), (Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerID, ""),
+			Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerKey, "")));
+		Assert.Equal(account.items.Select(i => (i.table, i.dur)).OrderBy(i => i.table),
+			Singleton<UserManager>.Instance.LocalUser.Items.Select(i => (i.TableID, i.DurablePoint)).OrderBy(i => i.TableID));
 	}
 
 	[Fact]
