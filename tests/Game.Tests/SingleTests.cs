@@ -216,23 +216,21 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 	}
 
 	[Fact]
-	public void EquipmentTutorial_ForTheStartingGear_StepsThroughToItsEnd_AndIsDone()
+	public void EquipmentTutorial_ForTheStartingGear_LeadsToTheBowsPurchase_AndIsDone()
 	{
+		int chips = m_player.Account().chip;
 		LobbyTests.Click("Equipment.btn");
-		LobbyTests.Wait("TutorialEquipment");
-		LobbyTests.Click("stepData[0].btnNext");
-		Assert.Null(Program.Find("stepData[0].btnNext"));
-		LobbyTests.Click("stepData[1].btnNext");
-		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialEquipComplete));
+		LobbyTests.Wait("stepData[0].btnCancel");
+		// Its bow's row, then its purchase, lead it on; its last step's OK ends it.
+		LobbyTests.Click("ScrollView/wrapContent[Bow]/1");
+		LobbyTests.Wait("stepData[1].btnCancel");
+		LobbyTests.Click("btnNormalBuy");
+		LobbyTests.Wait("PanelPopupMessage/btnTitleNoneOk");
+		LobbyTests.Click("PanelPopupMessage/btnTitleNoneOk");
+		LobbyTests.Click("stepData[2].btnNext");
 		Assert.True(EngineHost.RunUntil(() => Program.Find("TutorialEquipment") == null, MaxFrames));
-
-		// Done, it doesn't show again.
-		LobbyTests.Click("MainMenu.btn");
-		Home();
-		LobbyTests.Click("Equipment.btn");
-		LobbyTests.Wait("PanelEquipment");
-		EngineHost.Run(10);
-		Assert.Null(Program.Find("TutorialEquipment"));
+		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialEquipComplete));
+		Assert.Equal(chips - TableManager.GetData<TableHeader_Store>(TableManager.TableType.Store, 2102).Chip, m_player.Account().chip);
 		LobbyTests.Click("MainMenu.btn");
 		Home();
 	}
