@@ -132,7 +132,7 @@ public class StartTests : IClassFixture<StartTests.Started>
 	}
 
 	[Fact]
-	public void TutorialMatch_AfterTheControlTutorial_IsPlayedAgainstTheAiToItsResult()
+	public void TutorialMatch_AfterTheControlTutorial_IsAgainstTheAiOnTheTutorialsStage()
 	{
 		TableHeader_PvPStageInfo info = TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, Singleton<TutorialManager>.Instance.GetTutorialPvPID());
 		PlayerState before = m_started.Account();
@@ -141,24 +141,17 @@ public class StartTests : IClassFixture<StartTests.Started>
 		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialComplete));
 		VolatileMonoSingleton<PhaseManager>.Instance_noneCreate.ChangePhase(CommonDefines.Phase.Tutorial, new KeyValuePair<int, int>(0, 0));
 		LobbyTests.Wait("InGamePvPSet");
-		for (DateTime end = DateTime.UtcNow.AddMinutes(5); Program.Find("PanelVSResult") == null; )
-		{
-			Assert.True(DateTime.UtcNow < end, Program.Show());
-			EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find("PanelVSResult") != null, 150);
-			if (Program.Find("PanelVSResult") == null)
-				Program.Drag(new Vector2(640, 300), Vector2.zero, 45);
-		}
+		LobbyTests.Wait("scriptIngameItem/btnPause");
+		Assert.Equal(before.chip - info.EntryFee - info.RentFee, m_started.Account().chip);
 
-		// The tutorial's stage is in the server's record; the chips counted are those it paid.
-		Assert.True(EngineHost.RunUntil(() => LobbyTests.Label("PanelVSResult/labelChip") == "", MaxFrames));
-		PlayerState after = m_started.Account();
-		Assert.Equal(before.histories.GetValueOrDefault((int)info.HistoryType, new int[2])[0] + 1, after.histories[(int)info.HistoryType][0]);
-		Assert.Equal((after.chip - before.chip + info.EntryFee + info.RentFee).ToString("#,0"), LobbyTests.Label("labelMyChip"));
-		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialComplete));
-		LobbyTests.Click("PanelVSResult/btnBack");
+		// Its play is a set match's (PvPTests); left from the pause popup, it is in the server's record.
+		LobbyTests.Click("scriptIngameItem/btnPause");
+		LobbyTests.Wait("PanelPopupPause/btnExit");
+		LobbyTests.Click("PanelPopupPause/btnExit");
 		LobbyTests.Wait("PanelPVPStageSelect");
-		LobbyTests.Click("MainMenu.btn");
-		LobbyTests.Home();
+		Assert.Equal(before.histories.GetValueOrDefault((int)info.HistoryType, new int[2])[0] + 1, m_started.Account().histories[(int)info.HistoryType][0]);
+		Assert.True(Singleton<LocalData>.Instance.LoadBool(LocalData.DataType.TutorialComplete));
+		PvPTests.Home();
 	}
 
 	static string Label(string name)
