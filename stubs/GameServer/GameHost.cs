@@ -166,15 +166,17 @@ namespace StandInServer
                     Disconnected(old.host);
                 }
                 _sessions[host] = s;
+                Players.UpdateStamina(p);
+                SettleRanks(p);
+                // The player and the items come before the result: a returning client's Login, on
+                // the result, makes the equipped gear from them.
+                PushPlayer(s);
+                foreach (ItemState item in p.items)
+                    PushItem(s, item);
             }
             Send(s, GS2CProtocol.RegistResult, new Pack_FrontServerRegistResult { ticks = DateTime.UtcNow.Ticks, code = ok ? ErrCode.None : ErrCode.ID_OR_Key_MisMatch });
             if (!ok)
                 return;
-            Players.UpdateStamina(p);
-            SettleRanks(p);
-            PushPlayer(s);
-            foreach (ItemState item in p.items)
-                PushItem(s, item);
             foreach (int type in Enum.GetValues(typeof(Enum_PlayHistoryType)))
                 PushHistory(s, p, type, GS2CProtocol.PvPHistoryData);
             PushSingle(s);

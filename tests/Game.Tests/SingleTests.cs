@@ -38,14 +38,15 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 		m_player = player;
 	}
 
-	// Shots at the target, each when the scope shows the player's turn, until the result is shown.
-	static void ShootUntil(string result)
+	// Shots at the target (or off it by miss), each when the scope shows the player's turn, until the
+	// result is shown.
+	static void ShootUntil(string result, Vector2 miss = default(Vector2))
 	{
 		for (int shot = 0; Program.Find(result) == null; shot++)
 		{
 			Assert.True(shot < 20 && EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find(result) != null, MaxFrames), Program.Show());
 			if (Program.Find(result) == null)
-				Program.Drag(new Vector2(640f, 300f), Vector2.zero, 45);
+				Program.Drag(new Vector2(640f, 300f), miss, 45);
 		}
 	}
 
@@ -111,28 +112,54 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 		Home();
 	}
 
-	[Fact]
-	public void Saga_FirstStage_PaysAHeart_WinsGold_AndTheSagaServerKeepsIt()
+	// The saga's first stage, its info opened from the map (which has the hearts).
+	static void SagaFirstStage()
 	{
 		LobbyTests.Click("Saga.objBtn");
 		LobbyTests.Wait("m_obInfoChild/1/ItemChallengeStage/btnChallenge");
 		LobbyTests.Click("m_obInfoChild/1/ItemChallengeStage/btnChallenge");
 		LobbyTests.Wait("PanelPopupStageInfo");
+	}
+
+	[Fact]
+	public void Saga_FirstStage_PaysAHeart_WinsGold_AndTheSagaServerKeepsIt()
+	{
+		SagaFirstStage();
+		int hearts = Singleton<GlobalData>.Instance.GetSagaDataInLocal().stamina;
 		Assert.Equal("Score 68 points", LobbyTests.Label("labelGoldMission"));
 		LobbyTests.Click("PanelPopupStageInfo/btnStart");
 		LobbyTests.Wait("InGameStage");
-		Assert.True(EngineHost.RunUntil(() => m_player.Account().sagaHearts == 4, MaxFrames));	// one of five hearts
+		Assert.True(EngineHost.RunUntil(() => m_player.Account().sagaHearts == hearts - 1, MaxFrames));
 
-		ShootUntil("PanelPopupChallengeResult/btnNext");
+		ShootUntil("PanelPopupChallengeResult/objClearBtn/btnNext");
 		Assert.Equal("100", LobbyTests.Label("PanelPopupChallengeResult/labelClearPoint"));
 		// The saga server keeps the save the client sends: a gold medal and the heart given back.
 		Assert.True(EngineHost.RunUntil(() => m_player.Account().saga.Contains("\"sagadata\":\"3,0,"), MaxFrames));
 		PlayerState after = m_player.Account();
-		Assert.Contains("\"stamina\":5", after.saga);
+		Assert.Contains("\"stamina\":" + hearts, after.saga);
 		Assert.Equal(3, after.sagaMedals[1]);
 
 		LobbyTests.Click("PanelPopupChallengeResult/btnMenu");
 		LobbyTests.Wait("m_obInfoChild/2/ItemChallengeStage/labelChallengeNum");
+		LobbyTests.Click("MainMenu.btn");
+		Home();
+	}
+
+	[Fact]
+	public void Saga_FailedStage_KeepsItsHeartSpent_AndOffersARetryButNoNext()
+	{
+		SagaFirstStage();
+		int hearts = Singleton<GlobalData>.Instance.GetSagaDataInLocal().stamina;
+		LobbyTests.Click("PanelPopupStageInfo/btnStart");
+		// Every arrow misses; the offer of more arrows at the last one is declined.
+		ShootUntil("PanelPopupLastItem/btnClose", new Vector2(600f, -300f));
+		LobbyTests.Click("PanelPopupLastItem/btnClose");
+		LobbyTests.Wait("PanelPopupChallengeResult/btnRetry");
+		Assert.Null(Program.Find("PanelPopupChallengeResult/objClearBtn/btnNext"));
+		Assert.Equal(hearts - 1, m_player.Account().sagaHearts);
+
+		LobbyTests.Click("PanelPopupChallengeResult/btnMenu");
+		LobbyTests.Wait("PanelSagaSelect");
 		LobbyTests.Click("MainMenu.btn");
 		Home();
 	}

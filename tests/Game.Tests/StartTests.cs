@@ -56,14 +56,20 @@ public class StartTests : IClassFixture<StartTests.Started>
 		/// </summary>
 		public PlayerState Account()
 		{
-			string file = Path.Combine(Folder, "server", Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerID, "") + ".json");
-			return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(file), new JsonSerializerOptions { IncludeFields = true });
+			return JsonSerializer.Deserialize<PlayerState>(File.ReadAllText(AccountFile()), Json);
 		}
 
-		// The server stops and starts again on its ports, with its players.
-		public void Restart()
+		static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true };
+
+		string AccountFile() => Path.Combine(Folder, "server", Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerID, "") + ".json");
+
+		// The server stops and starts again on its ports, with its players (the account changed meanwhile).
+		public void Restart(Action<PlayerState> change)
 		{
 			Server.Stop();
+			PlayerState account = Account();
+			change(account);
+			File.WriteAllText(AccountFile(), JsonSerializer.Serialize(account, Json));
 			Server = new GameServer(Server.HttpPort, Server.VersionPort, Server.GamePort, Server.DataFolder);
 			Server.Start();
 		}
@@ -115,8 +121,13 @@ public class StartTests : IClassFixture<StartTests.Started>
 		string key = Singleton<LocalData>.Instance.LoadString(LocalData.DataType.PlayerKey, "");
 		Singleton<LocalData>.Instance.SaveString(LocalData.DataType.PlayerKey, "wrong");
 		// The restarted server no longer knows the session: it closes, the main menu's phase resets
-		// the app, and the flow starts again, to a login the server refuses.
-		m_started.Restart();
+		// the app, and the flow starts again, to a login the server refuses. The account has an Oak
+		// Bow equipped meanwhile.
+		m_started.Restart(account =>
+		{
+			account.items.Add(new ItemState { id = account.nextItemId++, table = 102, dur = 40 });
+			account.equip[0] = 102;
+		});
 		for (int i = 0; i < 2; i++)
 		{
 			LobbyTests.Wait("PanelPopupNetMsg/btnTitleOk");
@@ -129,6 +140,9 @@ public class StartTests : IClassFixture<StartTests.Started>
 		}
 		LobbyTests.Wait("PanelModeSelect");
 		LobbyTests.Home();
+		// This device logged in before, so it logs in on the registration's result: with the
+		// account's gear, not the first item owned of each kind.
+		Assert.Equal(102, Singleton<UserManager>.Instance.LocalUser.playerData.GetEquipGameItem(Enum_EquipType.Bow).TableID);
 	}
 
 	[Fact]
