@@ -60,6 +60,9 @@ namespace UnityEngine
         public float length { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
         public WrapMode wrapMode { get; set; }
+        // Its curves of objects' active state: the object at the path (from the animation's object)
+        // is turned on or off when the clip passes the key's time.
+        public (float time, string path, bool active)[] activeKeys { get; set; } = new (float, string, bool)[0];
     }
 
     public class AnimationState
@@ -144,9 +147,12 @@ namespace UnityEngine
             }
         }
 
-        // Calls the event's method on this object's scripts, with its parameter if the method takes one.
+        // Sets the keyed objects' active state, and calls the event's method on this object's scripts,
+        // with its parameter if the method takes one.
         void Fire(AnimationState s, float from, float to)
         {
+            foreach (var (time, path, active) in s.clip.activeKeys)
+                if (time >= from && time < to) transform.Find(path)?.gameObject.SetActive(active);
             foreach (AnimationEvent e in s.clip.events)
             {
                 if (e.time < from || e.time >= to) continue;

@@ -55,9 +55,12 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 		for (DateTime end = DateTime.UtcNow.AddMinutes(5); Program.Find("PanelVSResult") == null; )
 		{
 			Assert.True(DateTime.UtcNow < end, Program.Show());
-			// The player pulls when the scope shows, or again after a while.
-			EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find("PanelVSResult") != null, 150);
-			if (Program.Find("PanelVSResult") == null)
+			// The player pulls when the scope shows, or again after a while; a set match's own result
+			// is checked when it shows.
+			EngineHost.RunUntil(() => Program.Find("scriptScope") != null || Program.Find("PanelVSResult") != null || Program.Find("InGamePvPSet/scriptResult/objSelf") != null, 150);
+			if (Program.Find("InGamePvPSet/scriptResult/objSelf") != null)
+				SetResult(info);
+			else if (Program.Find("PanelVSResult") == null)
 				Program.Drag(new Vector2(640, 300), miss, 45);
 		}
 
@@ -73,6 +76,23 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 		Assert.Equal(paid, new[] { "labelMyChip", "objWinMyBonus/labelWinMyBonus", "objLoseMyBonus/labelLoseMyBonus" }.Sum(label => Program.Find("PanelVSResult/" + label) == null ? 0
 			: int.Parse(LobbyTests.Label("PanelVSResult/" + label), NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands)));
 		Assert.Equal(new[] { record[0] + 1, record[1] + (paid >= info.EntryFee * 2 ? 1 : 0) }, after.histories[(int)info.HistoryType]);
+	}
+
+	// The set match's result, once its clip has played, shows each set played (the first team's
+	// score on the left) and the trophies of the sets it counts, three at most (as many as the grade
+	// sounds): a set's to its winner, a tied set's to both. Then the match's result follows.
+	static void SetResult(TableHeader_PvPStageInfo info)
+	{
+		EngineHost.Run(90);
+		Player[] teams = new[] { Singleton<UserManager>.Instance.LocalUser.playerData, Singleton<UserManager>.Instance.RivalUser.playerData }.OrderBy(p => p.TeamIndex).ToArray();
+		int last = teams[0].GetLastSetIndex();
+		for (int i = 0; i < info.SetCount; i++)
+			Assert.Equal(i <= last ? teams[0].GetScore((byte)i) + ":" + teams[1].GetScore((byte)i) : "-:-",
+				LobbyTests.Label("setResult[" + i + "].labelScoreMe") + ":" + LobbyTests.Label("setResult[" + i + "].labelScoreRival"));
+		for (int t = 0; t < 2; t++)
+			Assert.Equal(Enumerable.Range(0, Math.Min(last + 1, 3)).Count(i => teams[t].GetScore((byte)i) >= teams[1 - t].GetScore((byte)i)).ToString(),
+				LobbyTests.Label("playerData[" + t + "].labelTrophy"));
+		Assert.True(EngineHost.RunUntil(() => Program.Find("PanelVSResult") != null, MaxFrames));
 	}
 
 	// Picks the stage and plays it against the AI; then home.
@@ -131,6 +151,10 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 		LobbyTests.Click("scriptIngameItem/btnItem1");
 		Assert.Equal("Wind blocked!", LobbyTests.Label("labelItemUseEffect"));
 		Assert.True(EngineHost.RunUntil(() => wind() == Vector3.zero, MaxFrames));
+		// The indicators show the item in place of the old speed.
+		LobbyTests.Wait("scriptWind[right]/objWindItem");
+		LobbyTests.Wait("scriptWind[center]/objWindItem");
+		Assert.Null(Program.Find("labelSpeed"));
 		Assert.True(EngineHost.RunUntil(() => m_lobby.Account().items.Single(i => i.table == 501).dur == shields - 1, MaxFrames));
 
 		// The pause popup's exit leaves the match (lost) for the stage list.
