@@ -157,6 +157,13 @@ public class LobbyTests : IClassFixture<LobbyTests.Lobby>
 		Click("PanelPopupMessage/btnTitleNoneOk");
 		Assert.Equal((150, chips - 120 - 8000), (Count(m_lobby.Account(), 103), m_lobby.Account().chip));
 
+		// A premium bow above the player's level shows its lock, and none of the owned bow's buttons.
+		Click("btnPremium");
+		Click("ScrollView/wrapContent[Bow]/1");
+		Assert.Equal(("Dragon Bow", "Lv.8"), (Label("labelItemName"), Label("objButtonNormal/btnLock/labelBtnLock")));
+		Assert.Null(Program.Find("btnDurabilityEquip"));
+		Click("btnShop");
+
 		// The equipment chosen here goes to the server when the screen is left.
 		Click("ScrollView/wrapContent[Bow]/1");
 		Click("btnDurabilityEquip");
