@@ -90,14 +90,15 @@ public class PvPTests : IClassFixture<LobbyTests.Lobby>
 		for (int i = 0; i < info.SetCount; i++)
 			Assert.Equal(i <= last ? teams[0].GetScore((byte)i) + ":" + teams[1].GetScore((byte)i) : "-:-",
 				LobbyTests.Label("setResult[" + i + "].labelScoreMe") + ":" + LobbyTests.Label("setResult[" + i + "].labelScoreRival"));
+		// The set ends gave their trophies on the scoreboard too: the first set's is on its winner's
+		// profile (a tied set's on both), not on its loser's, which has the fail mark.
 		for (int t = 0; t < 2; t++)
+		{
 			Assert.Equal(Enumerable.Range(0, Math.Min(last + 1, 3)).Count(i => teams[t].GetScore((byte)i) >= teams[1 - t].GetScore((byte)i)).ToString(),
 				LobbyTests.Label("playerData[" + t + "].labelTrophy"));
-		// The set ends gave their trophies on the scoreboard: the first set's is on its winner's profile
-		// (a tied set's on both), not on its loser's, which has the fail mark.
-		for (int t = 0; t < 2; t++)
 			Assert.Equal(teams[t].GetScore(0) >= teams[1 - t].GetScore(0), ((int)typeof(UIObjectRoundScoreProfile).GetField("m_stateScore", BindingFlags.Instance | BindingFlags.NonPublic)
 				.GetValue(Program.Find("scriptRoundScoreBoard/scores[" + t + "]").GetComponent<UIObjectRoundScoreProfile>()) & 1) != 0);
+		}
 		Assert.True(EngineHost.RunUntil(() => Program.Find("PanelVSResult") != null, MaxFrames));
 	}
 
