@@ -74,9 +74,14 @@ public static class AnimationPlayIgnoreTimeScale
         }
         else
         {
+            animation.Play(clipName);
             if (onComplete != null)
             {
-                animation.Play(clipName);
+                while (animation.IsPlaying(clipName))
+                {
+                    yield return null;
+                }
+                onComplete();
             }
         }
     }
