@@ -122,8 +122,10 @@ public class ArrowObject : MonoBehaviour {
 			// 화살 본 노드.
 			m_transShapeHeader = Utility.FindChild(trans, table.HeadNodeName);
 			
-			transHeader.position = m_transShapeHeader.position;
-			transHeader.rotation = m_transShapeHeader.rotation;
+			if (m_transShapeHeader != null) {
+				transHeader.position = m_transShapeHeader.position;
+				transHeader.rotation = m_transShapeHeader.rotation;
+			}
 			
 			// 저장했던 애니메이션을 다시 플레이.
 			if (!string.IsNullOrEmpty(ani_name)) {
@@ -375,8 +377,10 @@ public class ArrowObject : MonoBehaviour {
 			}
 			
 			TargetObject _target = VolatileMonoSingleton<FieldManager>.Instance_noneCreate.FindObject(_result_data.id);
-			Vector3 _attach_pos = _target.GetAttachPos(_result_data.hitLocalPos, true);
-			EventManager.Execute_HitEvent(HitData.GetData(this, _target, _result_data.hitScoreIndex, _attach_pos, _target.GetColliderMaterial(_result_data.hitScoreIndex)));
+			if (_target != null) {
+				Vector3 _attach_pos = _target.GetAttachPos(_result_data.hitLocalPos, true);
+				EventManager.Execute_HitEvent(HitData.GetData(this, _target, _result_data.hitScoreIndex, _attach_pos, _target.GetColliderMaterial(_result_data.hitScoreIndex)));
+			}
 			
 			// i + 1 is the number of hits reached so far.
 			CheckHitScoreEvent(_shooter, i + 1);
@@ -406,7 +410,7 @@ public class ArrowObject : MonoBehaviour {
 				if (_result == null) continue;		// 잘못된 데이터. Project - Hit 클라에서 막혔을 경우. 
 				
 				TargetObject _target = VolatileMonoSingleton<FieldManager>.Instance_noneCreate.FindObject(_result.id);
-				Vector3 _attach_pos = _target.GetAttachPos(_result.hitLocalPos, true);
+				Vector3 _attach_pos = _target != null ? _target.GetAttachPos(_result.hitLocalPos, true) : m_shootData.fireDestPos;
 				
 				bool _is_last = (j == play_index - 1);
 				HitScoreData _data = HitScoreData.GetData(shooter, _info, _result.hitScoreIndex, _attach_pos, this, _is_last);
