@@ -16,6 +16,9 @@ public class AssetLoaderArm : AssetLoaderEquip
 	private TableHeader.TableHeader_ArmResource m_data;
 	private delegateEquipObject m_callback;
 	private GameObject m_loaded;
+	private bool m_texPending;
+	private bool m_texPendingDefault;
+	private Texture2D m_texPendingTex;
 
 	public void GetData(TableHeader.TableHeader_ArmResource data, delegateEquipObject callback, int save_type = 0)
 	{
@@ -35,6 +38,8 @@ public class AssetLoaderArm : AssetLoaderEquip
 	{
 		m_callback = null;
 		m_data = null;
+		m_texPending = false;
+		m_texPendingTex = null;
 		if( m_loaded != null ) {
 			Object.Destroy(m_loaded);
 			m_loaded = null;
@@ -65,12 +70,24 @@ public class AssetLoaderArm : AssetLoaderEquip
 				// With a skin, the object is held until its texture arrives. OnResTexCallback then
 				// passes it on, and Clear destroys it.
 				m_loaded = obj;
+				if( m_texPending ) {
+					m_texPending = false;
+					OnResTexCallback(m_texPendingDefault, m_texPendingTex);
+					m_texPendingTex = null;
+				}
 			}
 		}
 	}
 
 	protected override void OnResTexCallback(bool is_default, Texture2D tex)
 	{
+		if( m_loaded == null ) {
+			m_texPending = true;
+			m_texPendingDefault = is_default;
+			m_texPendingTex = tex;
+			return;
+		}
+
 		base.OnResTexCallback(is_default, tex);
 
 		// skin file이 존재하는 경우만
