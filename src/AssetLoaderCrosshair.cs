@@ -16,6 +16,8 @@ public class AssetLoaderCrosshair : AssetLoaderEquip
 	private TableHeader.TableHeader_CrosshairResource m_data;
 	private delegateEquipObject m_callback;
 	private GameObject m_loaded;
+	private Texture2D m_pendingTex;
+	private bool m_texPending;
 
 	public void GetData(TableHeader.TableHeader_CrosshairResource data, delegateEquipObject callback, int save_type = 0)
 	{
@@ -35,6 +37,8 @@ public class AssetLoaderCrosshair : AssetLoaderEquip
 	{
 		m_callback = null;
 		m_data = null;
+		m_pendingTex = null;
+		m_texPending = false;
 		if( m_loaded != null ) {
 			Object.Destroy(m_loaded);
 			m_loaded = null;
@@ -63,12 +67,24 @@ public class AssetLoaderCrosshair : AssetLoaderEquip
 				// With a skin, the object is held until its texture arrives. OnResTexCallback then
 				// passes it on, and Clear destroys it.
 				m_loaded = obj;
+				if( m_texPending ) {
+					m_texPending = false;
+					Texture2D tex = m_pendingTex;
+					m_pendingTex = null;
+					OnResTexCallback(false, tex);
+				}
 			}
 		}
 	}
 
 	protected override void OnResTexCallback(bool is_default, Texture2D tex)
 	{
+		if( !is_default && m_loaded == null ) {
+			m_pendingTex = tex;
+			m_texPending = true;
+			return;
+		}
+
 		base.OnResTexCallback(is_default, tex);
 
 		// skin file이 존재하는 경우만
