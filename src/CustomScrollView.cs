@@ -11,6 +11,7 @@ public class CustomScrollView : UIScrollView
 
 	int m_itemSize = 0;
 	float m_maxSize = 0f;
+	UIProgressBar m_targetBar = null;
 
 	protected override void Awake()
 	{
@@ -88,6 +89,7 @@ public class CustomScrollView : UIScrollView
 				   if (mPanel.clipping == UIDrawCall.Clipping.SoftClip) halfViewSize -= mPanel.clipSoftness.x;
 				   float viewMin = clip.x - halfViewSize-m_diff.x;
 				   float viewMax = clip.x + halfViewSize-m_diff.x;
+                   m_targetBar = horizontalScrollBar;
                    UpdateScrollBarPos(viewMin,viewMax,intViewSize);
 			   }
 
@@ -105,6 +107,7 @@ public class CustomScrollView : UIScrollView
 				   float viewMin = clip.y - halfViewSize-m_diff.y;
 				   float viewMax = clip.y + halfViewSize-m_diff.y;
 
+                   m_targetBar = verticalScrollBar;
                    UpdateScrollBarPos(viewMin, viewMax, intViewSize);
 			   }
 		}
@@ -151,9 +154,9 @@ public class CustomScrollView : UIScrollView
 			fData = 1f;
 		}
 
-		verticalScrollBar.value = Mathf.Clamp01(fData);
+		m_targetBar.value = Mathf.Clamp01(fData);
 
-		UIScrollBar sb = verticalScrollBar as UIScrollBar;
+		UIScrollBar sb = m_targetBar as UIScrollBar;
 		if(sb != null)
 		{
 			// Union of view and content extents; bar size is view over that span, so overscroll
