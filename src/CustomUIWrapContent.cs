@@ -208,6 +208,13 @@ public class CustomUIWrapContent : MonoBehaviour
 		
 		CacheScrollView();
 	
+		if (columnLimit > 0)
+		{
+			// Half the span of the column centres, used to centre the columns and to undo that
+			// offset in GetRealIndex.
+			mColumnLimitedHalfSize = otherItemSize*(columnLimit-1)*0.5f;
+		}
+
 		if (is_first)
 		{
 			SortBasedOnScrollMovement();
@@ -238,13 +245,6 @@ public class CustomUIWrapContent : MonoBehaviour
 
 		mDefaultClipOffset = mPanel.clipOffset;
 		mDefaultPos = mScroll.gameObject.transform.localPosition;
-
-		if (columnLimit > 0)
-		{
-			// Half the span of the column centres, used to centre the columns and to undo that
-			// offset in GetRealIndex.
-			mColumnLimitedHalfSize = otherItemSize*(columnLimit-1)*0.5f;
-		}
 	}
 
 	public void SetLoop(bool is_loop)
@@ -555,8 +555,8 @@ public class CustomUIWrapContent : MonoBehaviour
 		else
 		{
 			int remainder = mChildren.Count%columnLimit;
-			// Rows per column span for grids; with 7 children in 3 columns, (7 + 1) / 3 = 2 rows.
-			threshold = itemSize*0.5f*((mChildren.Count+remainder)/columnLimit);
+			// Rows per column span for grids; with 7 children in 3 columns, (7 + 2) / 3 = 3 rows.
+			threshold = itemSize*0.5f*((mChildren.Count + (remainder > 0 ? columnLimit - remainder : 0))/columnLimit);
 		}
 		
 		float extents = threshold * 2f;
@@ -713,9 +713,9 @@ public class CustomUIWrapContent : MonoBehaviour
 			}
 			else if (mScroll.movement == UIScrollView.Movement.Vertical)
 			{
-				if(Mathf.Abs(mChildren[i].localPosition.y - mTransWrapContent.localPosition.y - mPanel.clipOffset.y) < Mathf.Abs(minPos))
+				if(Mathf.Abs(mChildren[i].localPosition.y + mTransWrapContent.localPosition.y - mPanel.clipOffset.y) < Mathf.Abs(minPos))
 				{
-					minPos = Mathf.Abs(mChildren[i].localPosition.y - mTransWrapContent.localPosition.y - mPanel.clipOffset.y);
+					minPos = Mathf.Abs(mChildren[i].localPosition.y + mTransWrapContent.localPosition.y - mPanel.clipOffset.y);
 					center_idx = i;		 
 				}
 			}				
@@ -734,7 +734,7 @@ public class CustomUIWrapContent : MonoBehaviour
 					
 		if(IsLoop == false)
 		{			
-			if (real_index > maxIndex || real_index < -1)
+			if (real_index > maxIndex || real_index < 0)
 			{
 				NGUITools.SetActive(item.gameObject, false);
 				return;		
