@@ -45,6 +45,7 @@ public class DragProcessor : MonoBehaviour
         {
             is_dragging = true;
             DragStartPos = InputHelper.TouchPos;
+            last_pos = DragStartPos;
             OnDragStart(InputHelper.TouchPos);
         }
     }
