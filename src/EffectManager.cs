@@ -283,7 +283,9 @@ public class EffectManager : VolatileMonoSingleton<EffectManager>
             queue_eff.Enqueue(effect);
         }        
              
-        return queue_eff.Dequeue();     
+        var eff_group = queue_eff.Dequeue();
+        m_listActivatedGroupEff.Add(eff_group);
+        return eff_group;
     }
     
     
