@@ -535,13 +535,13 @@ public class FieldManager : VolatileMonoSingleton<FieldManager>
     {
         for (int i = 0, cnt = m_listTargets.Count; i < cnt; ++i)
         {
-			// Returns false at the first target that is not common, so this is true only when
-			// every target is common, and also when there are none.
-			if (!m_listTargets[i].IsCommonTarget)
-				return false;
+			// Returns true at the first common target, so this is false when none is common,
+			// and also when there are no targets.
+			if (m_listTargets[i].IsCommonTarget)
+				return true;
         } 
 
-        return true;
+        return false;
     }
     //--------------------------------------------------------------
     public TargetObject FindObject(Collider collider)
