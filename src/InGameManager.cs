@@ -233,7 +233,7 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
         {
             yield return null;
             // The round clock only runs down while SetGameTimer(true) is set. Time spent while it
-            // is false is dropped, because _prev is not advanced until the next counted frame.
+            // is false is dropped, because _prev is moved forward on every frame while it is false.
             if (is_startGame)
             {
                 float _delta = (float)(System.DateTime.Now - _prev).TotalSeconds;
@@ -257,6 +257,10 @@ public class InGameManager : VolatileMonoSingleton<InGameManager>
                 // The field receives elapsed seconds, not remaining seconds. For example, with
                 // max_time 60 and 42 seconds left, it gets 18.
                 fieldManger.CheckTimeFactor(max_time - _time);
+            }
+            else
+            {
+                _prev = System.DateTime.Now;
             }
         }
     }
