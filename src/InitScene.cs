@@ -63,6 +63,7 @@ public class InitScene : MonoBehaviour, IMessageListener
 
 	private int m_check_vserver_count = 0;		//Vserver 체크 실패 횟수
 	private bool m_isGetSagaInfo = false;
+	private bool m_isNextSceneLoaded = false;
 
 	//-- MonoBehaviour Function
 
@@ -225,6 +226,10 @@ public class InitScene : MonoBehaviour, IMessageListener
 
 			case State.NextScene:
 				{
+					if (m_isNextSceneLoaded)
+						break;
+					m_isNextSceneLoaded = true;
+
 					bool _play_tutorial = Singleton<TutorialManager>.Instance.IsNeedPlayTutorial(TutorialManager.Type.Init);
 
 					// Additive load keeps this scene alive while the tutorial plays.
