@@ -149,7 +149,7 @@ public class LocalData : Singleton<LocalData>
 			UnityEngine.PlayerPrefs.SetString(record_key, text);
 			return;
 		}
-		if (!text.Contains(data.ToString()))
+		if (!("," + text).Contains(string.Format(",{0},", data)))
 		{
 			text += string.Format("{0},", data);
 			UnityEngine.PlayerPrefs.SetString(record_key, text);
@@ -164,12 +164,12 @@ public class LocalData : Singleton<LocalData>
 		{
 			return;
 		}
-		string text2 = string.Format("{0},", data);
-		if (!text.Contains(text2))
+		string text2 = string.Format(",{0},", data);
+		if (!("," + text).Contains(text2))
 		{
 			return;
 		}
-		text = text.Replace(text2, string.Empty);
+		text = ("," + text).Replace(text2, ",").Substring(1);
 		UnityEngine.PlayerPrefs.SetString(record_key, text);
 	}
 
