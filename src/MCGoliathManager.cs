@@ -397,6 +397,9 @@ public class MCGoliathManager : MonoSingleton<MCGoliathManager> {
 			EventLostHeart();
 		}
 
+		// The delayed flag is cleared before every send, so only the latest disconnect is kept.
+		saga_delay_request = false;
+
 		// disconnect matters only when left is true; a disconnect also stores grade and points so
 		// the log can be resent later through DelaySagaDisConnected.
 		if( left )
@@ -456,10 +459,6 @@ public class MCGoliathManager : MonoSingleton<MCGoliathManager> {
 		data.Add("events", eventData);
 
 		MonoSingleton<WWWManager>.Instance.RequestUpdateSagaLog (data);
-
-		// The delayed flag is cleared after every send, so a replay from DelaySagaDisConnected
-		// sends only once.
-		saga_delay_request = false;
 	}
 
 	/// <summary>
@@ -546,6 +545,8 @@ public class MCGoliathManager : MonoSingleton<MCGoliathManager> {
 		if( saga_delay_request )
 		{
 			EventSagaEnd(saga_grade,saga_points,true,true);
+			// A replay sends only once.
+			saga_delay_request = false;
 		}
 	}
 	
