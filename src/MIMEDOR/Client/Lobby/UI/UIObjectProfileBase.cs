@@ -60,6 +60,7 @@ namespace MIMEDOR.Client.Lobby.UI
 				{
 					this.m_fbUserID = string.Empty;
 					this.profilePic = null;
+					this.m_targetUrl = null;
 				}
 				if (this.profilePic != null)
 				{
@@ -91,11 +92,23 @@ namespace MIMEDOR.Client.Lobby.UI
 						{
 							this.m_nTryCount = 0;
 							this.m_targetUrl = "http://graph.facebook.com/v2.7/" + playerData.FBUserID + "/picture?g&width=128&height=128";
-							MonoSingleton<WWWManager>.Instance.LoadWWWAsync(this.m_targetUrl, new Action<WWWManager.WWWObject>(this.OnCallbackDownload));
+							this.RequestPhoto();
 						}
 					}
 				}
 			}
+		}
+
+		private void RequestPhoto()
+		{
+			string url = this.m_targetUrl;
+			MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, delegate(WWWManager.WWWObject data)
+			{
+				if (string.Equals(url, this.m_targetUrl))
+				{
+					this.OnCallbackDownload(data);
+				}
+			});
 		}
 
 		public virtual void Clear()
@@ -104,8 +117,11 @@ namespace MIMEDOR.Client.Lobby.UI
 			{
 				this.labelName.text = string.Empty;
 			}
-			// loaderFlag is null-checked in SetData but not here.
-			this.loaderFlag.Clear();
+			// loaderFlag is null-checked here as in SetData.
+			if (this.loaderFlag != null)
+			{
+				this.loaderFlag.Clear();
+			}
 		}
 
 		private void OnCallbackDownload(WWWManager.WWWObject data)
@@ -126,7 +142,7 @@ namespace MIMEDOR.Client.Lobby.UI
 			else if (this.m_nTryCount < TRY_MAX_COUNT)
 			{
 				this.m_nTryCount++;
-				MonoSingleton<WWWManager>.Instance.LoadWWWAsync(this.m_targetUrl, new Action<WWWManager.WWWObject>(this.OnCallbackDownload));
+				this.RequestPhoto();
 			}
 		}
 	}
