@@ -125,6 +125,7 @@ namespace NetworkCommon
             }
             catch (Exception e)
             {
+                throw;
             }
         }
     }

@@ -465,11 +465,13 @@ namespace NetworkCommon
 
                             pair.Key.Listener.Invoke(pair.Value.Key, pair.Value, message, objPacket);
                         }
-                        catch (System.Reflection.TargetInvocationException)
+                        catch (System.Reflection.TargetInvocationException e)
                         {
+                            Debug.LogException(e.InnerException);
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
+                            Debug.LogException(e);
                         }
                     }
                 }
