@@ -215,11 +215,11 @@ namespace NetworkCommon
                 throw new ArgumentNullException();
             }
 
-            // Enums are written as int whatever their underlying type; an enum based on long or
-            // byte fails the unboxing cast to int.
+            // Enums are written as int whatever their underlying type; the value is converted to
+            // int before it is written.
             if (objtype.BaseType == typeof(Enum))
             {
-                _convertToMessageFuncs[typeof(int)].Invoke(obj, message);
+                _convertToMessageFuncs[typeof(int)].Invoke(Convert.ToInt32(obj), message);
             }
             else
             {
@@ -436,8 +436,7 @@ namespace NetworkCommon
         }
 
         /// <summary>
-        /// A top-level array type is not handled here and throws InvalidOperationException; arrays
-        /// are read only as fields or nested elements.
+        /// A top-level array type is read the same way as an array field or nested element.
         /// </summary>
         public static object ToPacket(Type type, Message message)
         {
@@ -459,6 +458,9 @@ namespace NetworkCommon
                     break;
                 case eType.GenericCollection:
                     res = GenericCollectionToPacket(type, message);
+                    break;
+                case eType.Array:
+                    res = ArrayToPacket(type.GetElementType(), message);
                     break;
                 default:
                     throw new System.InvalidOperationException();
