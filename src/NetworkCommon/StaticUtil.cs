@@ -54,7 +54,7 @@ public static class StaticUtil
 
 	/// <summary>
 	/// Cost to restore lost durability: lost points times a tenth of chips per durability point.
-	/// Example: durability 100, 60 left, ChipsPerUnit 200 gives 40 * 2 = 80. Zero or negative
+	/// Example: durability 100, 60 left, ChipsPerUnit 200 gives 40 * 0.2 = 8. Zero or negative
 	/// durability returns 0 to avoid dividing by zero.
 	/// </summary>
 	public static int GetRecoverValue(GameItem item, int useCount = 0)
@@ -63,7 +63,7 @@ public static class StaticUtil
 		{
 			return 0;
 		}
-		return Convert.ToInt32((item.TableInfo.DefaultDurability - (item.DurablePoint - useCount)) * (item.TableInfo.ChipsPerUnit / item.TableInfo.DefaultDurability * 0.1f));
+		return Convert.ToInt32((item.TableInfo.DefaultDurability - (item.DurablePoint - useCount)) * ((float)item.TableInfo.ChipsPerUnit / item.TableInfo.DefaultDurability * 0.1f));
 	}
     // math, utility -------------------------------------------------------------
     #region MathUtil

@@ -204,7 +204,7 @@ namespace StandInServer
         /// </summary>
         public static int RepairPrice(TableHeader_ItemBase b, int lost)
         {
-            return b.DefaultDurability <= 0 ? 0 : Convert.ToInt32(lost * (b.ChipsPerUnit / b.DefaultDurability * 0.1f));
+            return b.DefaultDurability <= 0 ? 0 : Convert.ToInt32(lost * ((float)b.ChipsPerUnit / b.DefaultDurability * 0.1f));
         }
 
         public void GiveReward(PlayerState p, int rewardId, Change change)
