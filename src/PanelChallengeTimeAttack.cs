@@ -442,6 +442,7 @@ public class PanelChallengeTimeAttack : UIPopupPanelAttach
         // period.
         if (packet.errCode == ErrCode.OK || packet.errCode == ErrCode.RankProperty_period_Changed)
         {
+            Clear();
             SetMapData();
         }
     }
