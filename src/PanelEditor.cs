@@ -152,12 +152,19 @@ public class PanelEditor : UIPopupPanel
         {
             if (keyboard.done == true)
             {
+                bool canceled = keyboard.wasCanceled;
+                float finalValue;
+                if (!canceled && float.TryParse(keyboard.text, out finalValue))
+                {
+                    currFieldValue = finalValue;
+                }
+
                 // Cleared first so the parse below skips the finished keyboard.
                 keyboard = null;
 
                 TouchScreenKeyboard.hideInput = false;
 
-                if (null != currGo)
+                if (null != currGo && !canceled)
                 {
                     System.Type type = Singleton<AimHelper>.Instance.aimData.GetType();
                     FieldInfo field = type.GetField(currFieldName);

@@ -147,6 +147,7 @@ namespace UnityEngine
     {
         public string text { get; set; }
         public bool done => false;
+        public bool wasCanceled => false;
         public static bool hideInput { get; set; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) => new TouchScreenKeyboard { text = text };
     }
