@@ -1102,7 +1102,12 @@ public class PanelEquipment : UIPopupPanelAttach
 
     void OnUpdateItem(GameObject go, int wrapIndex, int realIndex)
     {
-        if (!m_dicData.ContainsKey(m_menu))
+        Enum_EquipType type = m_menu;
+        for (int i = 0, max = wrapContent.Length; i < max; i++)
+            if (go.transform.parent == wrapContent[i].transform)
+                type = GetEquipType(i);
+
+        if (!m_dicData.ContainsKey(type) || m_dicData[type].Count == 0)
             return;
 
         UIObjectEquipment item = go.GetComponent<UIObjectEquipment>();
@@ -1113,20 +1118,18 @@ public class PanelEquipment : UIPopupPanelAttach
         if (realIndex < 0)
         {
             // A negative realIndex is folded back into 0..Count-1. For example, realIndex -1 with
-            // Count 5 gives 1, then (5 - 1) % 5 = 4, the last entry. If the list is empty, Count
-            // is 0 and the modulo throws, so this relies on the wrap content never asking for
-            // items of an empty list.
-            index = (-realIndex) % m_dicData[m_menu].Count;
-            index = (m_dicData[m_menu].Count - index) % m_dicData[m_menu].Count;
+            // Count 5 gives 1, then (5 - 1) % 5 = 4, the last entry. Empty lists return above.
+            index = (-realIndex) % m_dicData[type].Count;
+            index = (m_dicData[type].Count - index) % m_dicData[type].Count;
         }
         else
         {
             // A non-negative realIndex wraps around the list. For example, realIndex 7 with Count
             // 5 shows entry 2.
-            index = realIndex % m_dicData[m_menu].Count;
+            index = realIndex % m_dicData[type].Count;
         }
 
-        item.Activate(m_dicData[m_menu][index]);
+        item.Activate(m_dicData[type][index]);
         if (m_selectedItemID == item.GetItemID())
             item.SelectedItem();
     }
