@@ -208,8 +208,8 @@ public class PanelInGamePvPBingo : PanelInGamePvPTurn
     // 점수 이펙트 처리
     private void PlayScoreEff(ScoreUpdateData data, bool bingo)
     {
-        // The score indexes the sound table, so only scores inside its length play; data is not
-        // null-checked after this block.
+        // The score indexes the sound table, so only scores inside its length play; null data
+        // ends the method after this block.
         if (data != null && data.score < CommonDefines.SOUND_SCORE_SE.Length)
         {
             if (data.score > 0)
@@ -224,6 +224,8 @@ public class PanelInGamePvPBingo : PanelInGamePvPTurn
                 MonoSingleton<SoundManager>.Instance.PlayClip(CommonDefines.SOUND_SCORE_SE[data.score]);
             }
         }
+
+        if (data == null) return;
 
         // 좌표에 UI이펙트 출력
         scriptScoreEff.UpdateScore(data);
