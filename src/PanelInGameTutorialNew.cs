@@ -417,9 +417,9 @@ public class PanelInGameTutorialNew : PanelInGameCommon
 		{
 		// Each complete step immediately sets up the next stage's retry and force-complete
 		// targets, and counts shots per stage.
-		case StepType.Step1_Complete: stepNumber = 1;SetType(StepType.Step2_1, StepType.Step2_1, StepType.Step2_Complete);	break;
-		case StepType.Step2_Complete: stepNumber = 2;SetType(StepType.Step3_1, StepType.Step3_1, StepType.Step3_Complete);m_windTutoCount = 0;	break;
-		case StepType.Step3_Complete: stepNumber = 3;SetType(StepType.Step4_1, StepType.Step4_1, StepType.Step4_Complete);	break;
+		case StepType.Step1_Complete: stepNumber = 1;m_multiTouchFailCount = 0;m_retryStepType = StepType.Step2_1;m_forceCompleteStepType = StepType.Step2_Complete;	break;
+		case StepType.Step2_Complete: stepNumber = 2;m_multiTouchFailCount = 0;m_retryStepType = StepType.Step3_1;m_forceCompleteStepType = StepType.Step3_Complete;m_windTutoCount = 0;	break;
+		case StepType.Step3_Complete: stepNumber = 3;m_multiTouchFailCount = 0;m_retryStepType = StepType.Step4_1;m_forceCompleteStepType = StepType.Step4_Complete;	break;
 		case StepType.Step4_Complete: stepNumber = 4;	break;
 		}
 		if(stepNumber > 0)
