@@ -282,7 +282,7 @@ public class PanelPopupEquipTutorial : UIPopupPanel
                         var arrWidget = obj.GetComponentsInChildren<UIWidget>();
                         for (int j = 0; j < arrWidget.Length; j++)
                         {
-                            data.prevdata.Add(arrWidget[j].name, arrWidget[j].depth);
+                            data.prevdata[arrWidget[j].name] = arrWidget[j].depth;
                             // Keeps the children's depth offsets relative to the root and lifts
                             // the root to one above this popup. For example, root 5, child 7,
                             // selfPanel 20 gives child 7-5+21 = 23.
