@@ -486,7 +486,7 @@ public class PanelPopupMailBox : UIPopupPanelAttach
 
 
 				// This path also runs when pack_data is null, for example when the rewards were
-				// cleared by OnOut. The later loop would need a non-null value.
+				// cleared by OnOut. The later loop skips a null value.
 				if (packet.paybackInfos.Count == 0 && is_custom_popup == false)
 				{
 					var item_popup_panel = Singleton<PopupUI>.Instance.GetPanel<PanelPopupGetItem>("PanelPopupItem");
@@ -499,7 +499,7 @@ public class PanelPopupMailBox : UIPopupPanelAttach
 				List<NetworkCommon.PaybackInfo> paybackList = new List<NetworkCommon.PaybackInfo>();
 				paybackList.AddRange(packet.paybackInfos);
 
-				for (int i = 0, max = pack_data.Length; i < max; i++)
+				for (int i = 0, max = pack_data == null ? 0 : pack_data.Length; i < max; i++)
 				{
 					if (pack_data[i].package_data == null)
 					{
@@ -544,6 +544,9 @@ public class PanelPopupMailBox : UIPopupPanelAttach
 	[NetworkCommon.ProtocolMethod(NetworkCommon.GS2CProtocol.GiftInfos, NetworkCommon.eMethodSequence.Second)]
 	void OnRewardGiftInfos(NetworkCommon.Pack_Gift packet)
 	{
-		UpdateBadgeCounts();
+		if (!tabFriendGift.value)
+			Activate(Type.Mail);
+		else
+			UpdateBadgeCounts();
 	}
 }
