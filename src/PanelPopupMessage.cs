@@ -156,19 +156,21 @@ public class PanelPopupMessage : UIPopupPanel
 	}
 
 	/// <summary>
-	/// Each callback is cleared after it runs, so it fires at most once per SetData call.
+	/// Each callback is cleared before it runs, so it fires at most once per SetData call.
 	/// </summary>
 	void ExecuteCallback(bool enabled)
 	{
-		if (m_callback != null)
+		Callback callback = m_callback;
+		CallbackVoid voidcallback = m_voidcallback;
+		m_callback = null;
+		m_voidcallback = null;
+		if (callback != null)
 		{
-			m_callback(enabled);
-			m_callback = null;
+			callback(enabled);
 		}
-		if (m_voidcallback != null)
+		if (voidcallback != null)
 		{
-			m_voidcallback();
-			m_voidcallback = null;
+			voidcallback();
 		}
 	}
 
