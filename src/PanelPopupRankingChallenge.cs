@@ -282,7 +282,7 @@ public class PanelPopupRankingChallenge : UINetPopupPanel
 		{
 			this.m_callback();
 		}
-		this.OnOut();
+		this.Out();
 	}
 
 	[ProtocolMethod((RmiID)2500, eMethodSequence.Third)]

@@ -235,9 +235,9 @@ public class SingleTests : IClassFixture<SingleTests.Player>
 		{
 			clock.SetTimeDiff(clock.GetServerTime().AddDays(1));
 		}
-		// Back on the list, the first stage is the one to play.
-		LobbyTests.Click("PanelPopupRankingChallenge/btnClose");
-		Assert.True(EngineHost.RunUntil(() => LobbyTests.Label("ScrollView/wrapContent/0/labelStageEnable") == "1", MaxFrames), Program.Show());
+		// The ranking closes with the reset; back on the list, the first stage is the one to play.
+		Assert.True(EngineHost.RunUntil(() => Program.Find("PanelPopupRankingChallenge/btnClose") == null
+			&& LobbyTests.Label("ScrollView/wrapContent/0/labelStageEnable") == "1", MaxFrames), Program.Show());
 		LobbyTests.Click("MainMenu.btn");
 		Home();
 	}
