@@ -25,7 +25,6 @@ public class PanelPopupRankingPoint : UINetPopupPanel
 
 	private System.DateTime m_date;
 	private RankProperty m_rank = new RankProperty();
-	private List<Transform> m_list = new List<Transform>();
 
 	protected override void OnAwake()
 	{
@@ -93,8 +92,9 @@ public class PanelPopupRankingPoint : UINetPopupPanel
 
 	void SetRanking()
 	{
-		// Tests m_list, which nothing here fills, so this branch always shows the empty state.
-		if (m_list.Count == 0) {
+		// Tests the cached ArcheryPoint records, the same list OnUpdateItem draws from.
+		var list = Singleton<RankingManager>.Instance.GetRankData(TableHeader.Enum_RankingType.ArcheryPoint);
+		if (list.Count == 0) {
 			objEmpty.SetActive(true);
 			objList.SetActive(false);
 
@@ -102,8 +102,8 @@ public class PanelPopupRankingPoint : UINetPopupPanel
 			objEmpty.SetActive(false);
 			objList.SetActive(true);
 			wrapContent.onInitializeItem = OnUpdateItem;
-			wrapContent.ResetContents(m_list.Count);
-			wrapContent.ResetContents(m_list.Count);
+			wrapContent.ResetContents(list.Count);
+			wrapContent.ResetContents(list.Count);
 		}
 
 		int period = 0;
