@@ -116,6 +116,7 @@ public class PanelPopupTimeRaceResult : UINetPopupPanel
         // Reset here because this panel is reused and a previous period change must not send every
         // button to the exit path.
         m_change_period = false;
+        m_show_finish = false;
 
         m_period = period;
 
@@ -210,13 +211,13 @@ public class PanelPopupTimeRaceResult : UINetPopupPanel
         }
         else if (now_stage <= stage_count)
         {
-            sprMapLine[4].fillAmount = (float)(now_stage - stage_count_per_step * 4) * 1.0f / (float)stage_count_per_step;
+            sprMapLine[4].fillAmount = (float)(now_stage - stage_count_per_step * 4) * 1.0f / (float)(stage_count - stage_count_per_step * 4);
             sprMapLine[3].fillAmount = 1.0f;
             sprMapLine[2].fillAmount = 1.0f;
             sprMapLine[1].fillAmount = 1.0f;
             sprMapLine[0].fillAmount = 1.0f;
 
-            Vector3 pos = sprMapIcon[4].transform.localPosition + (sprMapIcon[5].transform.localPosition - sprMapIcon[4].transform.localPosition) * (now_stage - stage_count_per_step * 4) / stage_count_per_step;
+            Vector3 pos = sprMapIcon[4].transform.localPosition + (sprMapIcon[5].transform.localPosition - sprMapIcon[4].transform.localPosition) * (now_stage - stage_count_per_step * 4) / (stage_count - stage_count_per_step * 4);
             myFlag.transform.localPosition = pos;
            
         }
