@@ -580,11 +580,10 @@ public class PanelSagaSelect : UIPopupPanelAttach
 
         while (true)
         {
-            // Arrival is tested at two-decimal precision, after truncating to int, because
-            // stepping with Max and Min lands exactly on the target. The 0.12 picture offset is
-            // removed from y before the comparison.
-            if (((int)(objMyPic.transform.position.x * 100) == (int)(nextCallengeTrans.position.x * 100)) &&
-                ((int)((objMyPic.transform.position.y - 0.12f) * 100) == (int)(nextCallengeTrans.position.y * 100)) )
+            // Arrival is tested on x and y with Vector2's approximate equality, because stepping
+            // with Max and Min lands on the target. The 0.12 picture offset is added to the
+            // target y for the comparison.
+            if ((Vector2)objMyPic.transform.position == new Vector2(nextCallengeTrans.position.x, nextCallengeTrans.position.y + 0.12f))
             {
                 UIObjectChallenge next = FindCurrentChallengeIcon( objIcon , int.Parse(nextCallengeTrans.name));
                 if ( null != next )
