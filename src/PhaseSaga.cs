@@ -253,9 +253,9 @@ public class PhaseSaga : BasePhase
                             ++num;
                         }
                     }
-                    // Stops at num - 1, so on the last stage the index stays put and the same
+                    // Stops at num, so on the last stage the index stays put and the same
                     // stage is offered again.
-                    if (Singleton<GlobalData>.Instance.selected_stage_index < num - 1)
+                    if (Singleton<GlobalData>.Instance.selected_stage_index < num)
                     {
                         Singleton<GlobalData>.Instance.selected_stage_index++;
                     }
