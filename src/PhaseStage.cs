@@ -262,8 +262,8 @@ public class PhaseStage : BasePhase
                             ++num;
                         }
                     }
-                    // Stops at num - 1, so on the last stage the index stays put.
-                    if (Singleton<GlobalData>.Instance.selected_stage_index < num - 1)
+                    // Stops at num, so on the last stage the index stays put.
+                    if (Singleton<GlobalData>.Instance.selected_stage_index < num)
                     {
                         Singleton<GlobalData>.Instance.selected_stage_index++;
                     }
