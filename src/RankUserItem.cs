@@ -140,7 +140,7 @@ public class RankUserItem : IComparable
 				// folded twice.
 				if (_clearTicks != long.MaxValue)
 				{
-					if (_previousClearTicks == 0 || _clearTicks < Interlocked.Read(ref _previousClearTicks))
+					if (_clearTicks > 0 && (_previousClearTicks == 0 || _clearTicks < Interlocked.Read(ref _previousClearTicks)))
 					{
 						Interlocked.Exchange(ref _previousClearTicks, _clearTicks);
 					}
