@@ -647,7 +647,10 @@ public class ResourceManager : MonoSingleton<ResourceManager>
 				m_dicSourceAssetBundles.Remove(base_bundle_name);
 			}
 
-			bool listed = AddDownloadList(base_bundle_name, 0);
+			bool listed = false;
+			if (!m_dicSourceAssetBundles.ContainsKey(base_bundle_name) || m_dicSourceAssetBundles[base_bundle_name].bundle == null) {
+				listed = AddDownloadList(base_bundle_name, 0);
+			}
 			if (listed && !m_dicSourceAssetBundles.ContainsKey(base_bundle_name)) {
 				m_dicSourceAssetBundles.Add(base_bundle_name, new SourceAssetbundleData {
 					referenceCount = 0,
@@ -1181,12 +1184,12 @@ public class ResourceManager : MonoSingleton<ResourceManager>
 		}
 		
 		DownloadData data = m_listBundlesToDownload.Find(r => r.bundleName == bundle_name);
-		if (data != null) {
-			m_listBundlesToDownload.Remove(data);
-		}
 
 		// ロード予定がない場合は早期break1
 		if (!m_dicCallbackData.ContainsKey(bundle_name)) {
+			if (data != null) {
+				m_listBundlesToDownload.Remove(data);
+			}
 			return;
 		}
 		
@@ -1195,6 +1198,9 @@ public class ResourceManager : MonoSingleton<ResourceManager>
 		_target_data.CancelCallback(callback);
 		if (_target_data.IsExistDelegate()) {
 			return;
+		}
+		if (data != null) {
+			m_listBundlesToDownload.Remove(data);
 		}
 		m_dicCallbackData.Remove(bundle_name);
 
