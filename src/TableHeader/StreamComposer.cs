@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 
 namespace TableHeader
 {
@@ -106,7 +107,7 @@ namespace TableHeader
             if (s.Count() <= 0)
                 return 0.0f;
 
-            return Convert.ToSingle(s);
+            return Convert.ToSingle(s, CultureInfo.InvariantCulture);
         }
         
         private static object StringToDouble(string s) 
@@ -114,7 +115,7 @@ namespace TableHeader
             if (s.Count() <= 0)
                 return 0.0;
 
-            return Convert.ToDouble(s);
+            return Convert.ToDouble(s, CultureInfo.InvariantCulture);
         }
 
         private static object StringToBool(string s) 
