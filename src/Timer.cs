@@ -172,6 +172,7 @@ public class Timer : MonoSingleton<Timer>
     #region Time Scale
     bool isChangeTimeScale = false;
 	float m_backupTimeScale = 0.0f;
+	int m_activeSlowCount = 0;
     public void OnStartTimeScale(float timeScale, float duration, bool is_enough_far)
 	{
         isChangeTimeScale = true;
@@ -181,9 +182,10 @@ public class Timer : MonoSingleton<Timer>
 
 	IEnumerator coTimeScaleChange(float timeScale, float duration, bool is_enough_far)
 	{
-		// The backup is overwritten by each start, so overlapping slow-motion calls restore the
-		// scale saved by the latest one.
-		m_backupTimeScale = Time.timeScale;
+		// The backup is taken only by the first of overlapping slow-motion calls, and the last one
+		// to end restores it.
+		if (m_activeSlowCount++ == 0)
+			m_backupTimeScale = Time.timeScale;
 
 		Time.timeScale = timeScale;
 
@@ -195,7 +197,8 @@ public class Timer : MonoSingleton<Timer>
 			duration -= Time.unscaledDeltaTime;
 			if (duration <= 0)
 			{
-				Time.timeScale = m_backupTimeScale;
+				if (--m_activeSlowCount == 0)
+					Time.timeScale = m_backupTimeScale;
                 EventManager.ExecuteEvent_EndSlowTime(is_enough_far);
 				break;
 			}
@@ -220,13 +223,13 @@ public class Timer : MonoSingleton<Timer>
 
 			float lerp = Time.unscaledTime - startTime;
 			lerpRate += (1.0f) * Time.unscaledDeltaTime;
-			// The duration argument is not used: the target scale is set after one real second,
-			// with no blend in between.
-			if (1.0f <= lerp)
+			// Blends from the start scale to the target scale over duration real seconds.
+			if (duration <= lerp)
 			{
 				Time.timeScale = toTimeScale;
 				yield break;
 			}
+			Time.timeScale = Mathf.Lerp(fromTimeScale, toTimeScale, lerp / duration);
 		}
 	}
 

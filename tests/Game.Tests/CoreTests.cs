@@ -60,4 +60,16 @@ public class CoreTests
 		MonoSingleton<Timer>.Instance.ClearAll();
 		Assert.Equal(1f, Time.timeScale);
 	}
+
+	[Fact]
+	public void Timer_SlowMotionsThatOverlap_EndAtFullSpeed()
+	{
+		EngineHost.Reset();
+		// Two arrows close to their targets: the second camera slows the game before the first ends.
+		MonoSingleton<Timer>.Instance.OnStartTimeScale(0.05f, 0.2f, false);
+		EngineHost.Frame();
+		MonoSingleton<Timer>.Instance.OnStartTimeScale(0.02f, 0.4f, false);
+		EngineHost.Run(30);
+		Assert.Equal(1f, Time.timeScale);
+	}
 }
