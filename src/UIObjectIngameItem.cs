@@ -755,13 +755,14 @@ public class UIObjectIngameItem : MonoBehaviour
         if (arrow != null && arrow.TableInfo.DefaultDurability > 0)
         {
             // With the equipped arrows used up, the first arrow item in the inventory is equipped
-            // in their place and the change is sent to the server. FirstOrDefault may pick the
-            // same empty arrow again.
+            // in their place and the change is sent to the server. Only arrows that are unlimited
+            // or still have durability are picked.
             if (arrow.DurablePoint <= 0)
             {
                 // 0개 일 경우 화살 교체
                 var item = Singleton<UserManager>.Instance.LocalUser.Items
-                                                .FirstOrDefault(r => r.TableInfo.EquipType == Enum_EquipType.Arrow);
+                                                .FirstOrDefault(r => r.TableInfo.EquipType == Enum_EquipType.Arrow &&
+                                                                     (r.TableInfo.DefaultDurability <= 0 || r.DurablePoint > 0));
 
                 if(item != null)
                 {
