@@ -130,7 +130,7 @@ public class UIObjectIngameNoti : MonoBehaviour
         objRechargeNoti.SetActive(false);
         aniCtrl.Stop();
 
-        if (Singleton<UserManager>.Instance.LocalUser.playerData.GetDurableEquipItem(TableHeader.Enum_EquipType.Arrow) == true)
+        if (m_show_arrow_noti && Singleton<UserManager>.Instance.LocalUser.playerData.GetDurableEquipItem(TableHeader.Enum_EquipType.Arrow) == true)
         {
             ShowArrowNoti();
         }
@@ -214,7 +214,7 @@ public class UIObjectIngameNoti : MonoBehaviour
             }
 
             AniUtility.ResetPlay(aniCtrl, ANI_NAME[1]);
-            StartCoroutine(WaitForResult(aniCtrl[ANI_NAME[1]].length));
+            StartCoroutine(WaitForAnimation(aniCtrl[ANI_NAME[1]].length));
         }
         else
         {
