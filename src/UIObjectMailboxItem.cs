@@ -59,7 +59,8 @@ public class UIObjectMailboxItem : MonoBehaviour
 	{
 		m_giftData = data;
 		m_rewardItems = rewards;
-		// A null gift leaves the row blank; the callback and timer are not touched.
+		CancelInvoke("IvkUpdateTime");
+		// A null gift leaves the row blank; the callback is not touched.
 		if (data == null)
 		{
 			m_rewardItems = null;
