@@ -91,6 +91,7 @@ public class UIObjectRankChallenge : MonoBehaviour
             if (string.IsNullOrEmpty(user.FBUserID) || string.Compare(m_fbUserID, user.FBUserID) != 0)
             {
                 profilePic = null;
+                m_targetUrl = null;
             }
 
             if (profilePic != null)
@@ -113,7 +114,7 @@ public class UIObjectRankChallenge : MonoBehaviour
                     {
                         m_nTryCount = 0;
                         m_targetUrl = "http://graph.facebook.com/v2.7/" + user.FBUserID + "/picture?g&width=128&height=128";
-                        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+                        RequestPhoto(m_targetUrl);
                     }
                 }
             }
@@ -158,8 +159,19 @@ public class UIObjectRankChallenge : MonoBehaviour
             // Error
             ++m_nTryCount;
 
-            MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+            RequestPhoto(m_targetUrl);
         }
+    }
+
+    void RequestPhoto(string url)
+    {
+        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
+        {
+            if (url == m_targetUrl)
+            {
+                OnCallbackDownload(d);
+            }
+        });
     }
     #endregion
 }
