@@ -59,10 +59,9 @@ public class UIObjectRoulettePiece : MonoBehaviour {
             _list_pannel.Add(pannel_data);
         }
 
-        // Random.Range with ints excludes the upper bound, so Count-1 leaves the last
-        // high-priority panel out; with one entry the result is always index 0, and with none it
-        // throws.
-        TableHeader_RoulettePannel display_only_high = list_only_high_rare[Random.Range(0, list_only_high_rare.Count-1)];
+        // Random.Range with ints excludes the upper bound, so Count covers every high-priority
+        // panel; with none, no slice gets a high-priority panel.
+        TableHeader_RoulettePannel display_only_high = list_only_high_rare.Count > 0 ? list_only_high_rare[Random.Range(0, list_only_high_rare.Count)] : null;
 
         for (int i=0, loop=objPiece.Length; i<loop; i++) {
             float origin    = objPiece[i].transform.localEulerAngles.z;
@@ -79,11 +78,11 @@ public class UIObjectRoulettePiece : MonoBehaviour {
 
             // Slices landing in 0..36 degrees get the high-priority panel; 36 degrees is one tenth
             // of the wheel.
-            if (dest >= 0 && dest <= 36) {
+            if (display_only_high != null && dest >= 0 && dest <= 36) {
                 objPiece[i].SetData(display_only_high);
             }
             else {
-                objPiece[i].SetData(_list_pannel[Random.Range(0, _list_pannel.Count-1)]);
+                objPiece[i].SetData(_list_pannel[Random.Range(0, _list_pannel.Count)]);
             }
         }
     }
