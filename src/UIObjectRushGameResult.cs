@@ -234,7 +234,7 @@ public class UIObjectRushGameResult : MonoBehaviour {
     /// Animation event; the HasWinner check matters since m_winner is indexed right after.
     /// </summary>
     private void OnAniEvent_WinnerEffect() {
-        if(m_endtype != CommonDefines.MatchEndType.HasWinner) {
+        if(m_endtype != CommonDefines.MatchEndType.HasWinner || m_winner == null) {
             return;
         }
 
@@ -269,6 +269,10 @@ public class UIObjectRushGameResult : MonoBehaviour {
             } break;
 
             case CommonDefines.MatchEndType.HasWinner: {
+                if (m_winner == null) {
+                    return;
+                }
+
                 if (Singleton<UserManager>.Instance.IsLocalPlayer(m_winner)) {
                     string message                  = string.Empty;
                     // Quitting rival takes precedence over the tie-break message.
@@ -298,7 +302,7 @@ public class UIObjectRushGameResult : MonoBehaviour {
                     MonoSingleton<SoundManager>.Instance.PlaySE(AttachedSoundData.SE_RESULT_LOSE);
                 }
 
-                // Assumes a winner exists whenever the type is HasWinner.
+                // A winner exists here, as checked at the start of this case.
                 playerData[m_winner.TeamIndex].sprProfile.gameObject.SetActive(true);
             } break;
         }
