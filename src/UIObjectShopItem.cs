@@ -254,7 +254,7 @@ public class UIObjectShopItem : MonoBehaviour
 			{
 				// This reverses a percentage bonus: 1200 at +20% gives 1200 / 1.2 = 1000. The cast
 				// truncates toward zero.
-				int prev = (int)(curr / (1f + (rate * 0.01f)));
+				int prev = (int)((long)curr * 100 / (100 + rate));
 				labelPrevAmount.text = string.Format("{0:#,0}", prev );
 			}		
 		}
