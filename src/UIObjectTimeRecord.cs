@@ -103,10 +103,12 @@ public class UIObjectTimeRecord : MonoBehaviour
 				objRecordClearNoneRank.SetActive(true);
 
 				var my_data = Singleton<RankingManager>.Instance.GetMyItem( Enum_RankingType.Challenge, Singleton<RankingManager>.Instance.GetPeriodKeyFromProperty( Enum_RankingType.Challenge ) );
-				// This assumes the player's ranking item exists whenever the challenge is fully
-				// cleared but not ranked.
-				var	ts = new TimeSpan( my_data.GetCallengeClearTicks() );
-				if( labelNonRanking != null ) labelNonRanking.text = string.Format( "{0} {1}", LocalizationManager.GetTermTranslation("TimeAttackInfo_MyRecord"), Singleton<GlobalData>.Instance.GetChallengeRecordTime( ts ) );
+				// The record label is only set when the player's ranking item exists.
+				if( my_data != null )
+				{
+					var	ts = new TimeSpan( my_data.GetCallengeClearTicks() );
+					if( labelNonRanking != null ) labelNonRanking.text = string.Format( "{0} {1}", LocalizationManager.GetTermTranslation("TimeAttackInfo_MyRecord"), Singleton<GlobalData>.Instance.GetChallengeRecordTime( ts ) );
+				}
 			}
 		}
 		else if( data.GetChallengeNoneClear() == true )
