@@ -51,8 +51,8 @@ public class UserManager : Singleton<UserManager>
     public UserData GetUserData(long id)
 	{
         // Reads the field directly rather than LocalUser, so calling this before LocalUser was
-        // ever read throws a NullReferenceException.
-        if (m_localUser.ID == id) return m_localUser;
+        // ever read does not create an empty user.
+        if (m_localUser != null && m_localUser.ID == id) return m_localUser;
         if (m_rivalUser != null && m_rivalUser.ID == id) return m_rivalUser;
 
         return null;
@@ -60,7 +60,7 @@ public class UserManager : Singleton<UserManager>
 
     public Player GetPlayerData(long id)
     {
-        if (m_localUser.ID == id) return m_localUser.playerData;
+        if (m_localUser != null && m_localUser.ID == id) return m_localUser.playerData;
         if (m_rivalUser != null && m_rivalUser.ID == id) return m_rivalUser.playerData;
 
         return null;
