@@ -326,8 +326,10 @@ public class VersionManager : Singleton<VersionManager>
 					Fs.Write(temp_data, 0, temp_data.Length);
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				Debug.LogError(e);
+				try { File.Delete(file_path); } catch (Exception) { }
 				return false;
 			}
 		}
