@@ -96,6 +96,7 @@ public class UIObjectRankChip : MonoBehaviour
             if (string.IsNullOrEmpty(user.FBUserID) || string.Compare(m_fbUserID, user.FBUserID) != 0)
             {
                 profilePic = null;
+                m_targetUrl = null;
             }
 
             if (profilePic != null)
@@ -116,7 +117,7 @@ public class UIObjectRankChip : MonoBehaviour
                     {
                         m_nTryCount = 0;
                         m_targetUrl = "http://graph.facebook.com/v2.7/" + user.FBUserID + "/picture?g&width=128&height=128";
-                        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+                        RequestPhoto(m_targetUrl);
                     }
                 }
             }
@@ -146,8 +147,19 @@ public class UIObjectRankChip : MonoBehaviour
             // Error
             ++m_nTryCount;
 
-            MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+            RequestPhoto(m_targetUrl);
         }
+    }
+
+    void RequestPhoto(string url)
+    {
+        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
+        {
+            if (url == m_targetUrl)
+            {
+                OnCallbackDownload(d);
+            }
+        });
     }
     #endregion
 }
