@@ -49,6 +49,7 @@ public class UIObjectTurnPvP : UIObjectTurn
 			{
 				m_fbUserID = string.Empty;// 違うIDなので判定を無を入れていおく
 				profilePic = null;
+				m_targetUrl = null;
 			}
 
             if (profilePic != null)
@@ -88,7 +89,7 @@ public class UIObjectTurnPvP : UIObjectTurn
 					{
 	                    m_nTryCount = 0;
 						m_targetUrl = "http://graph.facebook.com/v2.7/" + player.FBUserID + "/picture?g&width=128&height=128";
-	                    MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+	                    RequestPhoto(m_targetUrl);
 					}
                 }
             }
@@ -117,8 +118,19 @@ public class UIObjectTurnPvP : UIObjectTurn
             {
                 ++m_nTryCount;
 
-                MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
+                RequestPhoto(m_targetUrl);
             } // if
         } // if - else  
     } // OnCallbackDownload
+
+    void RequestPhoto(string url)
+    {
+        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
+        {
+            if (url == m_targetUrl)
+            {
+                OnCallbackDownload(d);
+            }
+        });
+    }
 } // class
