@@ -312,13 +312,13 @@ public class PanelChallengeTimeAttack : UIPopupPanelAttach
         }
         else if (stage <= cnt)
         {
-            sprMapLine[4].fillAmount = (float)(stage - (div * 4)) / (float)div;
+            sprMapLine[4].fillAmount = (float)(stage - (div * 4)) / (float)(cnt - (div * 4));
             sprMapLine[3].fillAmount = 1.0f;
             sprMapLine[2].fillAmount = 1.0f;
             sprMapLine[1].fillAmount = 1.0f;
             sprMapLine[0].fillAmount = 1.0f;
 
-            Vector3 pos = sprMapIcon[4].transform.position + (sprMapIcon[5].transform.position - sprMapIcon[4].transform.position) * (float)(stage - (div * 4)) / (float)div;
+            Vector3 pos = sprMapIcon[4].transform.position + (sprMapIcon[5].transform.position - sprMapIcon[4].transform.position) * (float)(stage - (div * 4)) / (float)(cnt - (div * 4));
             myFlag.transform.position = pos;
         }
 
