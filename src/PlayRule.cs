@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using NetworkCommon;
 using TableHeader;
 using UnityEngine;
@@ -129,7 +130,7 @@ public abstract class PlayRule
             pos = (m_players.IndexOf(player) == 0) ? m_fieldData.PlayerPos1 : m_fieldData.PlayerPos2;
         }
         string[] values = pos.Split(',');
-        return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+        return new Vector3(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
     }
 
     public RoundInfo GetRoundData()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using TableHeader;
 
 public class TutorialManager : Singleton<TutorialManager>
@@ -256,12 +257,12 @@ public class TutorialManager : Singleton<TutorialManager>
 	public float GetTutorialWindPower()
 	{
 		TableHeader_CommonConfig data = TableManager.GetData <TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "TutorialWindPower");
-		return data != null ? float.Parse(data.Value1) : 10f;
+		return data != null ? float.Parse(data.Value1, CultureInfo.InvariantCulture) : 10f;
 	}
 	public float GetTutorialWindPower2()
 	{
 		TableHeader_CommonConfig data = TableManager.GetData <TableHeader_CommonConfig>(TableManager.TableType.CommonConfig, "TutorialWindPower2");
-		return data != null ? float.Parse(data.Value1) : 10f;
+		return data != null ? float.Parse(data.Value1, CultureInfo.InvariantCulture) : 10f;
 	}
 
 	public int GetEquipTutorialTargetID()

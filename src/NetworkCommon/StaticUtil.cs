@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using TableHeader;
 
@@ -86,23 +87,23 @@ public static class StaticUtil
         {
             if (t.Contains('d'))
             {
-                totalValue += TimeSpan.FromDays(Convert.ToDouble(t.Trim('d')));
+                totalValue += TimeSpan.FromDays(Convert.ToDouble(t.Trim('d'), CultureInfo.InvariantCulture));
             }
             else if (t.Contains('h'))
             {
-                totalValue += TimeSpan.FromHours(Convert.ToDouble(t.Trim('h')));
+                totalValue += TimeSpan.FromHours(Convert.ToDouble(t.Trim('h'), CultureInfo.InvariantCulture));
             }
             else if (t.Contains('m'))
             {
-                totalValue += TimeSpan.FromMinutes(Convert.ToDouble(t.Trim('m')));
+                totalValue += TimeSpan.FromMinutes(Convert.ToDouble(t.Trim('m'), CultureInfo.InvariantCulture));
             }
             else if (t.Contains('w'))
             {
-                totalValue += TimeSpan.FromDays(Convert.ToDouble(t.Trim('w')) * 7);
+                totalValue += TimeSpan.FromDays(Convert.ToDouble(t.Trim('w'), CultureInfo.InvariantCulture) * 7);
             }
             else if (t.Contains('s'))
             {
-                totalValue += TimeSpan.FromSeconds(Convert.ToDouble(t.Trim('s')));
+                totalValue += TimeSpan.FromSeconds(Convert.ToDouble(t.Trim('s'), CultureInfo.InvariantCulture));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Nettention.Proud;
@@ -109,6 +110,27 @@ public class RulesTests
 		Assert.Equal(new[] { 6, 5 }, new[] { a.GetTotalScore(), b.GetTotalScore() });
 		Assert.True(rule.IsGameEnd(false));
 		Assert.Same(a, rule.GetWinner(a));
+	}
+
+	[Fact]
+	public void Tables_OnADeviceWithCommaDecimals_GiveTheShippedNumbers()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			LoadTables();
+			Assert.Equal(-0.5f, TableManager.GetData<TableHeader_BowResource>(TableManager.TableType.BowResource, 1).MoveMinX);
+			// The second player stands at its field's PlayerPos2, "1.5,0,0".
+			Singleton<GlobalData>.Instance.selected_pvp_id = 1;
+			Player a = new ShootingTests.ServerPlayer(1, 0, 0), b = new ShootingTests.ServerPlayer(2, 1, 0);
+			PlayRule rule = Start(IngameData.GetData(TableManager.GetData<TableHeader_PvPStageInfo>(TableManager.TableType.PvPStageInfo, 1)), 11, a, b);
+			Assert.Equal(new Vector3(1.5f, 0f, 0f), rule.GetPlayerPos(b));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
