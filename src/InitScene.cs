@@ -295,8 +295,8 @@ public class InitScene : MonoBehaviour, IMessageListener
 		}
 		else
 		{
-			// Failures only count up here and issue no new request; the error dialog shows once
-			// the count passes TRY_MAX_COUNT.
+			// WWWManager queues a failed download again by itself, so failures only count up here;
+			// once the count passes TRY_MAX_COUNT, the queued request is cleared and the error shows.
 			if (m_check_vserver_count < TRY_MAX_COUNT)
 				++m_check_vserver_count;
 			else
