@@ -114,7 +114,7 @@ public class UIObjectRankChallenge : MonoBehaviour
                     {
                         m_nTryCount = 0;
                         m_targetUrl = "http://graph.facebook.com/v2.7/" + user.FBUserID + "/picture?g&width=128&height=128";
-                        RequestPhoto(m_targetUrl);
+                        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
                     }
                 }
             }
@@ -142,6 +142,12 @@ public class UIObjectRankChallenge : MonoBehaviour
     /// </summary>
     void OnCallbackDownload(WWWManager.WWWObject data)
     {
+        // A download asked for an earlier player is dropped.
+        if (data.path != m_targetUrl)
+        {
+            return;
+        }
+
         if (MonoSingleton<WWWManager>.Instance.IsSuccess(data))
         {
             if (profilePic == null)
@@ -159,19 +165,8 @@ public class UIObjectRankChallenge : MonoBehaviour
             // Error
             ++m_nTryCount;
 
-            RequestPhoto(m_targetUrl);
+            MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
         }
-    }
-
-    void RequestPhoto(string url)
-    {
-        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
-        {
-            if (url == m_targetUrl)
-            {
-                OnCallbackDownload(d);
-            }
-        });
     }
     #endregion
 }

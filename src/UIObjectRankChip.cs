@@ -117,7 +117,7 @@ public class UIObjectRankChip : MonoBehaviour
                     {
                         m_nTryCount = 0;
                         m_targetUrl = "http://graph.facebook.com/v2.7/" + user.FBUserID + "/picture?g&width=128&height=128";
-                        RequestPhoto(m_targetUrl);
+                        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
                     }
                 }
             }
@@ -128,6 +128,12 @@ public class UIObjectRankChip : MonoBehaviour
     #region Private Method
     void OnCallbackDownload(WWWManager.WWWObject data)
     {
+        // A download asked for an earlier player is dropped.
+        if (data.path != m_targetUrl)
+        {
+            return;
+        }
+
         if (MonoSingleton<WWWManager>.Instance.IsSuccess(data))
         {
             // 기존 이미지가 없다면 클래스 맴버에 할당
@@ -147,19 +153,8 @@ public class UIObjectRankChip : MonoBehaviour
             // Error
             ++m_nTryCount;
 
-            RequestPhoto(m_targetUrl);
+            MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
         }
-    }
-
-    void RequestPhoto(string url)
-    {
-        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
-        {
-            if (url == m_targetUrl)
-            {
-                OnCallbackDownload(d);
-            }
-        });
     }
     #endregion
 }

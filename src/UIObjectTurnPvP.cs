@@ -89,7 +89,7 @@ public class UIObjectTurnPvP : UIObjectTurn
 					{
 	                    m_nTryCount = 0;
 						m_targetUrl = "http://graph.facebook.com/v2.7/" + player.FBUserID + "/picture?g&width=128&height=128";
-	                    RequestPhoto(m_targetUrl);
+	                    MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
 					}
                 }
             }
@@ -98,6 +98,12 @@ public class UIObjectTurnPvP : UIObjectTurn
 
     void OnCallbackDownload(WWWManager.WWWObject data)
     {
+        // A download asked for an earlier player is dropped.
+        if (data.path != m_targetUrl)
+        {
+            return;
+        }
+
         if( MonoSingleton<WWWManager>.Instance.IsSuccess(data) )
         {
             // The first downloaded texture is kept, and later successes reuse it.
@@ -118,19 +124,8 @@ public class UIObjectTurnPvP : UIObjectTurn
             {
                 ++m_nTryCount;
 
-                RequestPhoto(m_targetUrl);
+                MonoSingleton<WWWManager>.Instance.LoadWWWAsync(m_targetUrl, OnCallbackDownload);
             } // if
         } // if - else  
     } // OnCallbackDownload
-
-    void RequestPhoto(string url)
-    {
-        MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, d =>
-        {
-            if (url == m_targetUrl)
-            {
-                OnCallbackDownload(d);
-            }
-        });
-    }
 } // class

@@ -92,23 +92,11 @@ namespace MIMEDOR.Client.Lobby.UI
 						{
 							this.m_nTryCount = 0;
 							this.m_targetUrl = "http://graph.facebook.com/v2.7/" + playerData.FBUserID + "/picture?g&width=128&height=128";
-							this.RequestPhoto();
+							MonoSingleton<WWWManager>.Instance.LoadWWWAsync(this.m_targetUrl, new Action<WWWManager.WWWObject>(this.OnCallbackDownload));
 						}
 					}
 				}
 			}
-		}
-
-		private void RequestPhoto()
-		{
-			string url = this.m_targetUrl;
-			MonoSingleton<WWWManager>.Instance.LoadWWWAsync(url, delegate(WWWManager.WWWObject data)
-			{
-				if (string.Equals(url, this.m_targetUrl))
-				{
-					this.OnCallbackDownload(data);
-				}
-			});
 		}
 
 		public virtual void Clear()
@@ -126,6 +114,11 @@ namespace MIMEDOR.Client.Lobby.UI
 
 		private void OnCallbackDownload(WWWManager.WWWObject data)
 		{
+			// A download asked for an earlier player is dropped.
+			if (!string.Equals(data.path, this.m_targetUrl))
+			{
+				return;
+			}
 			if (MonoSingleton<WWWManager>.Instance.IsSuccess(data))
 			{
 				// Keeps the first downloaded texture; later successful callbacks reuse it instead
@@ -142,7 +135,7 @@ namespace MIMEDOR.Client.Lobby.UI
 			else if (this.m_nTryCount < TRY_MAX_COUNT)
 			{
 				this.m_nTryCount++;
-				this.RequestPhoto();
+				MonoSingleton<WWWManager>.Instance.LoadWWWAsync(this.m_targetUrl, new Action<WWWManager.WWWObject>(this.OnCallbackDownload));
 			}
 		}
 	}
