@@ -300,8 +300,8 @@ namespace NetworkCommon
         }
 
         /// <summary>
-        /// A null argument writes nothing at all, so a null field shifts every later value and the
-        /// reader can no longer line up.
+        /// A null argument writes nothing at all; a null field, element or value is given as its
+        /// declared type's EmptyValue instead, so the reader stays lined up.
         /// </summary>
         public static void ToMessage(object obj, Message message)
         {
@@ -339,6 +339,19 @@ namespace NetworkCommon
             }
         }
 
+        /// <summary>
+        /// What a null of the type is written as: an empty string, array or collection, or a
+        /// record whose fields are empty in turn.
+        /// </summary>
+        internal static object EmptyValue(Type type)
+        {
+            if (type.Equals(typeof(string)))
+                return string.Empty;
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            return type.IsGenericType ? Activator.CreateInstance(type) : FormatterServices.GetUninitializedObject(type);
+        }
+
         //제너릭 컬랙션(Dictionary, List 등...) -> Message
         private static void GenericCollectionToMessage(object obj,Type type,Message message)
         {
@@ -359,12 +372,12 @@ namespace NetworkCommon
                 var obj_ = iter.GetType().GetProperty("Current").GetValue(iter, null);
                 if (!isKeyValuePair) //배열이나 리스트일경우
                 {
-                    ToMessage(obj_, message);
+                    ToMessage(obj_ ?? EmptyValue(type.GetGenericArguments()[0]), message);
                 }
                 else //딕셔너리일 경우
                 {                    
                     ToMessage(obj_.GetType().GetProperty("Key").GetValue(obj_, null), message);
-                    ToMessage(obj_.GetType().GetProperty("Value").GetValue(obj_, null), message);
+                    ToMessage(obj_.GetType().GetProperty("Value").GetValue(obj_, null) ?? EmptyValue(type.GetGenericArguments()[1]), message);
                 }            
             }
         }
@@ -387,9 +400,9 @@ namespace NetworkCommon
 
             foreach (var finfo in fi)
             {
-                // Nested fields recurse through ToMessage, so a null reference field writes
-                // nothing (see above).
-                fielddata = finfo.GetValue(obj);
+                // Nested fields recurse through ToMessage; a null reference field goes out as its
+                // type's empty value (see above).
+                fielddata = finfo.GetValue(obj) ?? EmptyValue(finfo.FieldType);
                 ToMessage(fielddata, message);
             }
         }
@@ -404,11 +417,9 @@ namespace NetworkCommon
             message.Write((UInt16)array.Length);
             foreach (var val in array)
             {
-                // The first null element stops writing the rest, yet the full length was already
-                // written, so the reader expects more elements than arrive.
-                if (val == null)
-                    break;
-                ToMessage(val, message);
+                // A null element goes out as the element type's empty value, so every element of
+                // the written length arrives.
+                ToMessage(val ?? EmptyValue(type), message);
             }
         }
 

@@ -183,7 +183,7 @@ namespace NetworkCommon
             Object member = null;
             foreach (var field in fields)
             {
-                member = field.GetValue(this);
+                member = field.GetValue(this) ?? PacketConverter.EmptyValue(field.FieldType);
                 PacketConverter.ToMessage(member, message);
             }
             return message;

@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
-using Nettention.Proud;
 using NetworkCommon;
 
 namespace StandInServer
@@ -101,14 +99,9 @@ namespace StandInServer
             if (typeof(Packable).IsAssignableFrom(type))
                 foreach (ePackableLayer layer in new[] { ePackableLayer.Default, ePackableLayer.Simple, ePackableLayer.Detail })
                     PackableCache.GetPackableReflection(type, layer, out layered);
-            try
-            {
-                PacketConverter.ToMessage(RuntimeHelpers.GetUninitializedObject(type), new Message());
-            }
-            catch (Exception)
-            {
-            }
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            PackableFieldInfoCache.AddFieldReflection(type, fields);
+            foreach (FieldInfo field in fields)
                 FillPacketCaches(field.FieldType, seen);
         }
 

@@ -110,6 +110,13 @@ public class NetworkTests
 		// A Simple record carries no Detail fields: the client keeps its team.
 		client.SetMessage(new ServerPlayer(7, "Robin", 400, 0).GetMessage(GS2CProtocol.PlayerData, ePackableLayer.Simple));
 		Assert.Equal((400, 1), (client.Chip, client.TeamIndex));
+
+		// A plain packet's null strings go out empty: the fields after them still line up.
+		Message regist = new Pack_FrontServerRegist { buildVersion = "1.2", databaseID = 3 }.GetMessage(C2GSProtocol.RegistRequest);
+		RmiID command;
+		regist.Read(out command);
+		Pack_FrontServerRegist read = (Pack_FrontServerRegist)PacketHelper.ToPacket(typeof(Pack_FrontServerRegist), regist);
+		Assert.Equal(("", "1.2", 3), (read.guid, read.buildVersion, read.databaseID));
 	}
 
 	[Fact]
